@@ -1,0 +1,1051 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using System.Security;
+
+internal partial class Module1
+{
+    [SecuritySafeCritical]
+    internal static unsafe CMainFrame.delegate_proxy_type cpx(mm* self)
+    {
+        // The slot holds a GCHandle as a 32-bit int, so this layout assumes 32-bit pointers. The
+        // slot must not be 0, which cqa leaves behind.
+        IntPtr value = (IntPtr)(*(int*)self);
+        GCHandle handle = (GCHandle)value;
+        return (CMainFrame.delegate_proxy_type)handle.Target;
+    }
+
+    [SecuritySafeCritical]
+    internal static unsafe CMainFrame.delegate_proxy_type cpy(mm* self)
+    {
+        IntPtr value = (IntPtr)(*(int*)self);
+        GCHandle handle = (GCHandle)value;
+        return (CMainFrame.delegate_proxy_type)handle.Target;
+    }
+
+    [DebuggerStepThrough]
+    [SecurityCritical]
+    internal static unsafe mm* cpz(mm* self, CMainFrame.delegate_proxy_type t)
+    {
+        IntPtr value = (IntPtr)(*(int*)self);
+        GCHandle handle = (GCHandle)value;
+        handle.Target = t;
+        return self;
+    }
+
+    [DebuggerStepThrough]
+    [SecurityCritical]
+    internal static unsafe void cqa(mm* self)
+    {
+        IntPtr value = (IntPtr)(*(int*)self);
+        GCHandle handle = (GCHandle)value;
+        // The handle is freed once and the slot zeroed. After this, cpx, cpy and cpz must not be
+        // called on the slot until cqb runs again.
+        handle.Free();
+        *(int*)self = 0;
+    }
+
+    [DebuggerStepThrough]
+    [SecuritySafeCritical]
+    internal static unsafe mm* cqb(mm* self)
+    {
+        // The handle starts with a null target. cpz sets the target later, and cpx or cpy read it
+        // back.
+        IntPtr value = (IntPtr)GCHandle.Alloc(null);
+        *(int*)self = (int)value.ToPointer();
+        return self;
+    }
+
+    internal static unsafe void cqg(WTL.mn* self)
+    {
+    }
+
+    internal static unsafe void cqj(ATL.mk* self)
+    {
+        free((void*)(*(int*)self));
+    }
+
+    internal static unsafe void cqq(ATL.mk* self, uint nBytes)
+    {
+        // Any pointer already in the slot is overwritten without being freed, so the slot must be
+        // empty or already released.
+        _TBBUTTON* ptr = (_TBBUTTON*)malloc(nBytes);
+        bool flag = ptr == null;
+        if (flag)
+        {
+            // On allocation failure, bpd gets this error code before the slot is written. The slot
+            // then receives null if bpd returns.
+            bpd(-2147024882);
+        }
+        *(int*)self = (int)ptr;
+    }
+
+    internal static unsafe void cqs(WTL.mp* self)
+    {
+    }
+
+    internal static unsafe void cqw(ATL.md* self)
+    {
+        cqy(self);
+    }
+
+    internal static unsafe void cqy(ATL.md* self)
+    {
+        // The buffer is freed only when the pointer is non-zero. Both counters are zeroed either
+        // way, so a second call only re-zeroes them.
+        uint num = (uint)(*(int*)self);
+        bool flag = num != 0u;
+        if (flag)
+        {
+            free((void*)num);
+            *(int*)self = 0;
+        }
+        *(int*)((ulong)((long)self) + (ulong)4L) = 0;
+        *(int*)((ulong)((long)self) + (ulong)8L) = 0;
+    }
+
+    internal static unsafe void cra(std.ni* self, std.nf _Where, std.nh* _First, std.nh* _Last, std.forward_iterator_tag category)
+    {
+        bool flag = (long)_First != (long)_Last;
+        if (flag)
+        {
+            // _Where stays the same for every element. The loop steps 8 bytes at a time, and an
+            // empty range does nothing.
+            do
+            {
+                crc(self, _Where, _First);
+                _First = (std.nh*)((ulong)((long)_First) + (ulong)8L);
+            }
+            while ((long)_First != (long)_Last);
+        }
+    }
+
+    internal static unsafe std.np* crb(std.nq* self, std.np* _Next, std.np* _Prev)
+    {
+        std.np* ptr = (std.np*)blv(1u, 16u, true);
+        bool flag = _Next == null;
+        if (flag)
+        {
+            _Next = ptr;
+            _Prev = ptr;
+        }
+        bool flag2 = ptr != null;
+        if (flag2)
+        {
+            *(int*)ptr = (int)_Next;
+        }
+        std.np* prevSlot = (std.np*)((ulong)((long)ptr) + (ulong)4L);
+        bool flag3 = prevSlot != null;
+        if (flag3)
+        {
+            *(int*)prevSlot = (int)_Prev;
+        }
+        return ptr;
+    }
+
+    internal static unsafe void crh(CWindowSettings* self, ATL.CWindow* Wnd)
+    {
+        // self is read and written as a WINDOWPLACEMENT, so its first bytes must follow that
+        // layout.
+        GetWindowPlacement(*(int*)Wnd, (tagWINDOWPLACEMENT*)self);
+    }
+
+    internal static unsafe void cri(CWindowSettings* self, ATL.CWindow* Wnd, int nCmdShow)
+    {
+        SetWindowPlacement(*(int*)Wnd, (tagWINDOWPLACEMENT*)self);
+        // For any show command other than 1, that command is applied after the saved placement.
+        bool flag = nCmdShow != 1;
+        if (flag)
+        {
+            ShowWindow(*(int*)Wnd, nCmdShow);
+        }
+        else
+        {
+            // For 1, the window is shown again only when the saved placement's showCmd is 2 or 6.
+            // Otherwise the placement's own show state stands.
+            uint num = (uint)(*(int*)((ulong)((long)self) + (ulong)8L));
+            bool flag2 = num == 6u || num == 2u;
+            if (flag2)
+            {
+                ShowWindow(*(int*)Wnd, 1);
+            }
+        }
+    }
+
+    internal static unsafe void crj(CefRenderProcessHandler* self, eb* extra_info)
+    {
+        bxx(extra_info);
+    }
+
+    internal static unsafe void crk(CefRenderProcessHandler* self)
+    {
+    }
+
+    internal static unsafe void crl(CefRenderProcessHandler* self, cn* browser)
+    {
+        bxq(browser);
+    }
+
+    internal static unsafe void crm(CefRenderProcessHandler* self, cn* browser)
+    {
+        bxq(browser);
+    }
+
+    internal static unsafe byte IN6_IS_ADDR_UNSPECIFIED(in6_addr* self)
+    {
+        // The address is unspecified only when all eight 16-bit words are zero.
+        bool flag = *(ushort*)self == 0 && *(ushort*)((ulong)((long)self) + (ulong)2L) == 0 && *(ushort*)((ulong)((long)self) + (ulong)4L) == 0 && *(ushort*)((ulong)((long)self) + (ulong)6L) == 0 && *(ushort*)((ulong)((long)self) + (ulong)8L) == 0 && *(ushort*)((ulong)((long)self) + (ulong)10L) == 0 && *(ushort*)((ulong)((long)self) + (ulong)12L) == 0 && *(ushort*)((ulong)((long)self) + (ulong)14L) == 0;
+        byte result;
+        if (flag)
+        {
+            result = 1;
+        }
+        else
+        {
+            result = 0;
+        }
+        return result;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool crt(i3qos.IpAddress* self)
+    {
+        // Family 2 is tested as a 32-bit address at offset 4, and family 23 as the 16-byte address
+        // at the same offset. Any other family is never reported as unspecified.
+        ushort num = *(ushort*)self;
+        bool flag = num == 2;
+        bool result;
+        if (flag)
+        {
+            result = (*(int*)((ulong)((long)self) + (ulong)4L) == 0);
+        }
+        else
+        {
+            bool flag2 = num == 23;
+            if (flag2)
+            {
+                int num2;
+                if (IN6_IS_ADDR_UNSPECIFIED((in6_addr*)((ulong)((long)self) + (ulong)4L)) == 0)
+                {
+                    num2 = 0;
+                }
+                else
+                {
+                    num2 = 1;
+                }
+                result = (num2 != 0);
+            }
+            else
+            {
+                result = false;
+            }
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Only these seven 16-bit fields are cleared. Every other byte of the filter keeps whatever it
+    /// held.
+    /// </summary>
+    internal static unsafe i3qos.QosDriver.QosFlowFilter* cru(i3qos.QosDriver.QosFlowFilter* self)
+    {
+        *(short*)self = 0;
+        *(short*)((ulong)((long)self) + (ulong)4L) = 0;
+        *(short*)((ulong)((long)self) + (ulong)24L) = 0;
+        *(short*)((ulong)((long)self) + (ulong)26L) = 0;
+        *(short*)((ulong)((long)self) + (ulong)28L) = 0;
+        *(short*)((ulong)((long)self) + (ulong)48L) = 0;
+        *(short*)((ulong)((long)self) + (ulong)50L) = 0;
+        return self;
+    }
+
+    internal static unsafe i3qos.QosDriver* crv(i3qos.QosDriver* self)
+    {
+        *(sbyte*)self = 0;
+        *(int*)((ulong)((long)self) + (ulong)4L) = 0;
+        *(long*)((ulong)((long)self) + (ulong)8L) = -1L;
+        *(sbyte*)((ulong)((long)self) + (ulong)16L) = 0;
+        *(sbyte*)((ulong)((long)self) + (ulong)17L) = 0;
+        *(sbyte*)((ulong)((long)self) + (ulong)18L) = 0;
+        *(int*)((ulong)((long)self) + (ulong)20L) = -1;
+        return self;
+    }
+
+    internal static unsafe void crw(i3qos.QosDriver* self)
+    {
+        // Cleanup runs only while the flag at offset 0 is set. The handle is closed once and reset
+        // to -1, so a second call closes nothing.
+        bool flag = *(byte*)self != 0;
+        if (flag)
+        {
+            uint num = (uint)(*(int*)((ulong)((long)self) + (ulong)20L));
+            bool flag2 = num != uint.MaxValue;
+            if (flag2)
+            {
+                CloseHandle(num);
+                *(int*)((ulong)((long)self) + (ulong)20L) = -1;
+            }
+            *(sbyte*)self = 0;
+        }
+    }
+
+    internal static unsafe void csb(RenderProcessHandler* self)
+    {
+        // self points 92 bytes into the object that dfu receives. That offset must match the
+        // object layout.
+        dfu((int*)((ulong)((long)self) - (ulong)92L), 1);
+    }
+
+    internal static unsafe void csi(CefRenderProcessHandler* self)
+    {
+    }
+
+    internal static unsafe void csj(CefV8Handler* self)
+    {
+    }
+
+    internal static unsafe CefMessageRouterRendererSide* csx(ol* self)
+    {
+        return (CefMessageRouterRendererSide*)(*(int*)self);
+    }
+
+    internal static unsafe void csy(ol* self)
+    {
+        uint num = (uint)(*(int*)self);
+        bool flag = num != 0u;
+        if (flag)
+        {
+            cts(num + 4u);
+        }
+    }
+
+    internal static unsafe void ctc(std.oe* self, od* _Val)
+    {
+        int last = *(int*)((ulong)((long)self) + (ulong)4L);
+        od* end = (od*)last;
+        // This is true only when _Val points at an element of this same vector, from the first
+        // element up to but not including end. That case copies by index so the value survives a
+        // reallocation.
+        bool flag = (ulong)(long)_Val < (ulong)(long)end && !((uint)(*(int*)self) > (ulong)(long)_Val);
+        if (flag)
+        {
+            od* first = (od*)(*(int*)self);
+            // The index is taken before any growth because ctu may move the storage, which would
+            // leave _Val pointing into the released block. Elements are 4 bytes, so a byte offset
+            // of 12 from the first element gives index 3.
+            long index = ((long)_Val - (long)first) >> 2;
+            bool flag2 = last == *(int*)((ulong)((long)self) + (ulong)8L);
+            if (flag2)
+            {
+                ctu(self, 1u);
+            }
+            od* dest = (od*)(*(int*)((ulong)((long)self) + (ulong)4L));
+            // The source is rebuilt from the index against the current first pointer, which may
+            // have changed during ctu.
+            od* source = (od*)(index * 4L + (long)(*(int*)self));
+            od* placement = dest;
+            bool constructed = false;
+            try
+            {
+                bool flag3 = dest == null;
+                if (!flag3)
+                {
+                    cti(dest, source);
+                }
+                constructed = true;
+            }
+            finally
+            {
+                if (!constructed)
+                {
+                    delete((void*)placement, (void*)dest);
+                }
+            }
+            *(int*)((ulong)((long)self) + (ulong)4L) = *(int*)((ulong)((long)self) + (ulong)4L) + 4;
+        }
+        else
+        {
+            bool flag4 = last == *(int*)((ulong)((long)self) + (ulong)8L);
+            if (flag4)
+            {
+                ctu(self, 1u);
+            }
+            cud((std.os*)self, *(int*)((ulong)((long)self) + (ulong)4L), _Val);
+            *(int*)((ulong)((long)self) + (ulong)4L) = *(int*)((ulong)((long)self) + (ulong)4L) + 4;
+        }
+    }
+
+    internal static unsafe void ctd(std.oe* self)
+    {
+        ctt(self);
+    }
+
+    internal static unsafe void djo(std.oe* self, od* _Val)
+    {
+        int last = *(int*)((ulong)((long)self) + (ulong)4L);
+        od* end = (od*)last;
+        // This is true only when _Val lies inside this vector's own elements. The other branch
+        // hands _Val to cue unchanged, after any growth.
+        bool flag = (ulong)(long)_Val < (ulong)(long)end && !((uint)(*(int*)self) > (ulong)(long)_Val);
+        if (flag)
+        {
+            od* first = (od*)(*(int*)self);
+            // As in ctc, the index is taken before ctu can move the storage, and it is computed as
+            // the byte offset divided by 4.
+            long index = ((long)_Val - (long)first) >> 2;
+            bool flag2 = last == *(int*)((ulong)((long)self) + (ulong)8L);
+            if (flag2)
+            {
+                ctu(self, 1u);
+            }
+            od* source = (od*)(index * 4L + (long)(*(int*)self));
+            od* dest = (od*)(*(int*)((ulong)((long)self) + (ulong)4L));
+            od* placement = dest;
+            bool constructed = false;
+            try
+            {
+                bool flag3 = dest == null;
+                if (!flag3)
+                {
+                    cti(dest, source);
+                }
+                constructed = true;
+            }
+            finally
+            {
+                if (!constructed)
+                {
+                    delete((void*)placement, (void*)dest);
+                }
+            }
+            *(int*)((ulong)((long)self) + (ulong)4L) = *(int*)((ulong)((long)self) + (ulong)4L) + 4;
+        }
+        else
+        {
+            bool flag4 = last == *(int*)((ulong)((long)self) + (ulong)8L);
+            if (flag4)
+            {
+                ctu(self, 1u);
+            }
+            cue((std.os*)self, *(int*)((ulong)((long)self) + (ulong)4L), _Val);
+            *(int*)((ulong)((long)self) + (ulong)4L) = *(int*)((ulong)((long)self) + (ulong)4L) + 4;
+        }
+    }
+
+    internal static unsafe CefV8Value* ctg(od* self)
+    {
+        return (CefV8Value*)(*(int*)self);
+    }
+
+    internal static unsafe CefV8Context* ctl(fu* self)
+    {
+        return (CefV8Context*)(*(int*)self);
+    }
+
+    internal static unsafe void cto(std.oq* self)
+    {
+        blw(*(int*)self, 1u, 40u);
+    }
+
+    internal static unsafe void ctt(std.oe* self)
+    {
+        uint first = (uint)(*(int*)self);
+        bool flag = first != 0u;
+        if (flag)
+        {
+            od* end = (od*)(*(int*)((ulong)((long)self) + (ulong)4L));
+            od* current = (od*)first;
+            bool flag2 = current != end;
+            if (flag2)
+            {
+                do
+                {
+                    cth(current);
+                    current = (od*)((ulong)((long)current) + (ulong)4L);
+                }
+                while (current != end);
+            }
+            first = (uint)(*(int*)self);
+            // The block is released with its capacity, not its size, counted in 4-byte units. For
+            // example, first 0x1000 and capacity end 0x1020 give 8.
+            blw(first, (uint)((int)((uint)(*(int*)((ulong)((long)self) + (ulong)8L)) - first) >> 2), 4u);
+            *(int*)self = 0;
+            *(int*)((ulong)((long)self) + (ulong)4L) = 0;
+            *(int*)((ulong)((long)self) + (ulong)8L) = 0;
+        }
+    }
+
+    internal static unsafe void ctw(std.oq* self, std.oo* _Pnode)
+    {
+        blw((void*)_Pnode, 1u, 40u);
+    }
+
+    internal static unsafe void ctx(std.oe* self, uint _Count)
+    {
+        // _Count must be at least the current element count, because every element between first
+        // and end is copied into the new block.
+        od* ptr = (od*)blv(_Count, 4u, true);
+        cuf((od*)(*(int*)self), (od*)(*(int*)((ulong)((long)self) + (ulong)4L)), ptr, (std.op*)self);
+        int num = *(int*)((ulong)((long)self) + (ulong)4L);
+        int num2 = *(int*)self;
+        // The element count is read before the old block is released. It sets the new end, for
+        // example 3 elements in a new block at 0x2000 put end at 0x200C.
+        uint num3 = (uint)(num - num2 >> 2);
+        bool flag = num2 != 0;
+        if (flag)
+        {
+            od* end = (od*)num;
+            od* current = (od*)num2;
+            bool flag2 = current != end;
+            if (flag2)
+            {
+                do
+                {
+                    cth(current);
+                    current = (od*)((ulong)((long)current) + (ulong)4L);
+                }
+                while (current != end);
+            }
+            num2 = *(int*)self;
+            blw(num2, (uint)(*(int*)((ulong)((long)self) + (ulong)8L) - num2 >> 2), 4u);
+        }
+        *(int*)((ulong)((long)self) + (ulong)8L) = (int)((int)_Count * 4 + (long)ptr);
+        *(int*)((ulong)((long)self) + (ulong)4L) = (int)((int)num3 * 4 + (long)ptr);
+        *(int*)self = (int)ptr;
+    }
+
+    internal static unsafe std.oo* ctz(std.oq* self)
+    {
+        // This builds a 40-byte node whose three links all refer to the node itself. The flag
+        // bytes at 12 and 13 are set to 1, which cui never does for its nodes.
+        std.oo* ptr = (std.oo*)blv(1u, 40u, true);
+        bool flag = ptr != null;
+        if (flag)
+        {
+            *(int*)ptr = (int)ptr;
+        }
+        std.oo* ptr2 = (std.oo*)((ulong)((long)ptr) + (ulong)4L);
+        bool flag2 = ptr2 != null;
+        if (flag2)
+        {
+            *(int*)ptr2 = (int)ptr;
+        }
+        std.oo* ptr3 = (std.oo*)((ulong)((long)ptr) + (ulong)8L);
+        bool flag3 = ptr3 != null;
+        if (flag3)
+        {
+            *(int*)ptr3 = (int)ptr;
+        }
+        *(sbyte*)((ulong)((long)ptr) + (ulong)12L) = 1;
+        *(sbyte*)((ulong)((long)ptr) + (ulong)13L) = 1;
+        return ptr;
+    }
+
+    internal static unsafe od* cuf(od* _First, od* _Last, od* _Dest, std.op* _Al)
+    {
+        od* ptr = _Dest;
+        od* ptr2 = _First;
+		while (ptr2 != _Last)
+		{
+			cue((std.os*)_Al, ptr, ptr2);
+			ptr = (od*)((ulong)((long)ptr) + (ulong)4L);
+			ptr2 = (od*)((ulong)((long)ptr2) + (ulong)4L);
+		}
+		return ptr;
+    }
+
+    internal static unsafe std.oo* cui(std.oq* self)
+    {
+        // This builds a 40-byte node whose three links all refer to the node stored at offset 0 of
+        // self. The flag bytes are left as allocated.
+        std.oo* ptr = (std.oo*)blv(1u, 40u, true);
+        bool flag = ptr != null;
+        if (flag)
+        {
+            *(int*)ptr = *(int*)self;
+        }
+        std.oo* ptr2 = (std.oo*)((ulong)((long)ptr) + (ulong)4L);
+        bool flag2 = ptr2 != null;
+        if (flag2)
+        {
+            *(int*)ptr2 = *(int*)self;
+        }
+        std.oo* ptr3 = (std.oo*)((ulong)((long)ptr) + (ulong)8L);
+        bool flag3 = ptr3 != null;
+        if (flag3)
+        {
+            *(int*)ptr3 = *(int*)self;
+        }
+        return ptr;
+    }
+
+    internal static unsafe void cur(CefBrowserProcessHandler* self)
+    {
+    }
+
+    internal static unsafe void cus(CefBrowserProcessHandler* self, eu* command_line)
+    {
+        cis(command_line);
+    }
+
+    internal static unsafe void cut(CefBrowserProcessHandler* self, eb* extra_info)
+    {
+        bxx(extra_info);
+    }
+
+    internal static unsafe void cuv(CefBrowserProcessHandler* self, long delay_ms)
+    {
+    }
+
+    internal static unsafe int cux(WTL.CWindowCreateCriticalSectionLock* self)
+    {
+        EnterCriticalSection(*(int*)self);
+        *(sbyte*)((ulong)((long)self) + (ulong)4L) = 1;
+        return 0;
+    }
+
+    internal static unsafe void cuz(IPCDirectoryApplicationMethods* self)
+    {
+    }
+
+    internal static unsafe void cva(IPCDirectoryApplicationMethods* self, WTL.CString* tag)
+    {
+    }
+
+    internal static unsafe void cvb(IPCDirectoryApplicationMethods* self, int count)
+    {
+    }
+
+    internal static unsafe void cvc(IPCDirectoryApplicationMethods* self)
+    {
+    }
+
+    internal static unsafe void cvd(IPCDirectoryApplicationMethods* self)
+    {
+    }
+
+    internal static unsafe void cve(IPCDirectoryApplicationMethods* self)
+    {
+    }
+
+    internal static unsafe void cvf(IPCDirectoryApplicationMethods* self, [MarshalAs(UnmanagedType.U1)] bool mode)
+    {
+    }
+
+    internal static unsafe void cvg(IPCDirectoryApplicationMethods* self)
+    {
+    }
+
+    internal static unsafe void cvh(IPCDirectoryApplicationMethods* self, int downloadID, WTL.CString* fullPath)
+    {
+    }
+
+    internal static unsafe void cvi(IPCDirectoryApplicationMethods* self, int downloadID, int percentage)
+    {
+    }
+
+    internal static unsafe void cvj(IPCDirectoryApplicationMethods* self, int downloadID, WTL.CString* fullPath)
+    {
+    }
+
+    internal static unsafe void cvk(IPCDirectoryApplicationMethods* self)
+    {
+    }
+
+    internal static unsafe void cvl(IPCDirectoryApplicationMethods* self)
+    {
+    }
+
+    internal static unsafe void cvm(IPCDirectoryApplicationMethods* self, [MarshalAs(UnmanagedType.U1)] bool show)
+    {
+    }
+
+    internal static unsafe void cvn(IPCDirectoryApplicationMethods* self, int command)
+    {
+    }
+
+    internal static unsafe void cvo(IPCDirectoryApplicationMethods* self, WTL.CString* uri)
+    {
+    }
+
+    internal static unsafe void cvp(IPCDirectoryApplicationMethods* self)
+    {
+    }
+
+    internal static unsafe void cvq(IPCDirectoryApplicationMethods* self, int deviceID, WTL.CString* jabraEvent, [MarshalAs(UnmanagedType.U1)] bool value)
+    {
+    }
+
+    internal static unsafe void cvs(WTL.CWindowCreateCriticalSectionLock* self)
+    {
+        WTL.CWindowCreateCriticalSectionLock* ptr = (WTL.CWindowCreateCriticalSectionLock*)((ulong)((long)self) + (ulong)4L);
+        // The lock is left only if cux entered it, and the byte is cleared, so a second release
+        // does nothing.
+        bool flag = *(byte*)ptr != 0;
+        if (flag)
+        {
+            LeaveCriticalSection(*(int*)self);
+            *(sbyte*)ptr = 0;
+        }
+    }
+
+    internal static unsafe void cvv(WifiDetector* self)
+    {
+        uint num = (uint)(*(int*)self);
+        bool flag = num != 0u;
+        // The library is freed only when a handle is present. All other fields are cleared either
+        // way, returning the object to its constructed state.
+        if (flag)
+        {
+            FreeLibrary(num);
+            *(int*)self = 0;
+        }
+        *(int*)((ulong)((long)self) + (ulong)4L) = 0;
+        *(int*)((ulong)((long)self) + (ulong)8L) = 0;
+        *(int*)((ulong)((long)self) + (ulong)12L) = 0;
+        *(int*)((ulong)((long)self) + (ulong)16L) = 0;
+        *(int*)((ulong)((long)self) + (ulong)20L) = 0;
+    }
+
+    internal static unsafe WifiDetector* cvx(WifiDetector* self)
+    {
+        *(int*)self = 0;
+        *(int*)((ulong)((long)self) + (ulong)4L) = 0;
+        *(int*)((ulong)((long)self) + (ulong)8L) = 0;
+        *(int*)((ulong)((long)self) + (ulong)12L) = 0;
+        *(int*)((ulong)((long)self) + (ulong)16L) = 0;
+        *(int*)((ulong)((long)self) + (ulong)20L) = 0;
+        cvw(self);
+        return self;
+    }
+
+    internal static unsafe void cvy(WifiDetector* self)
+    {
+        cvv(self);
+    }
+
+    internal static unsafe void cwd(PCDirectoryApp* self)
+    {
+        // self points 8 bytes into the object that dfu receives. That offset must match the object
+        // layout.
+        dfu((int*)((ulong)((long)self) - (ulong)8L), 1);
+    }
+
+    internal static List<IxraVan.ShareableWindow> cwk()
+    {
+        // The list from cwn is extended in place with the cwm results and returned, so its entries
+        // come first.
+        List<IxraVan.ShareableWindow> windows = cwn();
+        List<IxraVan.ShareableWindow> collection = cwm();
+        windows.AddRange(collection);
+        return windows;
+    }
+
+    internal static unsafe void cwq(CefBrowserProcessHandler* self)
+    {
+    }
+
+    internal static unsafe void cwy(PCDirectoryApp* self, object sender, EventArgs e)
+    {
+    }
+
+    internal static unsafe void cxb(PCDirectoryApp* self, [MarshalAs(UnmanagedType.U1)] bool show)
+    {
+        ps* waitingWindow = (ps*)((ulong)((long)self) + (ulong)20L);
+        bool flag = show;
+        if (flag)
+        {
+            // A window is created only when none is held, so repeated show requests never stack
+            // windows.
+            bool flag2 = object.ReferenceEquals((object)dbi(waitingWindow), (object)null);
+            if (flag2)
+            {
+                dbj(waitingWindow, new IxraVan.WaitingForConnectionWindow());
+                dbh(waitingWindow).Show();
+                dbh(waitingWindow).Activate();
+            }
+        }
+        else
+        {
+            bool flag3 = !object.ReferenceEquals((object)dbi(waitingWindow), (object)null);
+            if (flag3)
+            {
+                dbh(waitingWindow).Close();
+                // A closed WPF window cannot be shown again, so the field is cleared and the next
+                // show creates a new window.
+                dbj(waitingWindow, (IxraVan.WaitingForConnectionWindow)null);
+            }
+        }
+    }
+
+    internal static unsafe void cxc(PCDirectoryApp* self, double afterTime)
+    {
+        // Zero is matched exactly and runs at once. Any other value, including negatives, goes to
+        // the main frame's delayed path.
+        bool flag = afterTime == 0.0;
+        if (flag)
+        {
+            buh(czg((lz*)((ulong)((long)self) + (ulong)120L)));
+        }
+        else
+        {
+            cnt((CMainFrame*)((ulong)((long)self) + (ulong)124L), afterTime);
+        }
+    }
+
+    internal static unsafe void cxd(PCDirectoryApp* self)
+    {
+        cnq((CMainFrame*)((ulong)((long)self) + (ulong)124L));
+    }
+
+    internal static unsafe void cxe(PCDirectoryApp* self, WTL.CString* tag)
+    {
+        btq(czg((lz*)((ulong)((long)self) + (ulong)120L)), tag);
+    }
+
+    internal static unsafe void cxf(PCDirectoryApp* self)
+    {
+        // Each held window is activated only if present, with the waiting window last.
+        btg(czg((lz*)((ulong)((long)self) + (ulong)120L)), true);
+        bool flag = !object.ReferenceEquals((object)czx((pk*)((ulong)((long)self) + (ulong)56L)), (object)null);
+        if (flag)
+        {
+            czw((pk*)((ulong)((long)self) + (ulong)56L)).Activate();
+        }
+        bool flag2 = !object.ReferenceEquals((object)czs((pj*)((ulong)((long)self) + (ulong)60L)), (object)null);
+        if (flag2)
+        {
+            czr((pj*)((ulong)((long)self) + (ulong)60L)).Activate();
+        }
+        bool flag3 = !object.ReferenceEquals((object)dbi((ps*)((ulong)((long)self) + (ulong)20L)), (object)null);
+        if (flag3)
+        {
+            dbh((ps*)((ulong)((long)self) + (ulong)20L)).Activate();
+        }
+    }
+
+    internal static unsafe void cxi(PCDirectoryApp* self)
+    {
+        btg(czg((lz*)((ulong)((long)self) + (ulong)120L)), false);
+    }
+
+    internal static unsafe void cxj(PCDirectoryApp* self)
+    {
+        bts(czg((lz*)((ulong)((long)self) + (ulong)120L)));
+    }
+
+    internal static unsafe void cxk(PCDirectoryApp* self, WTL.CString* title)
+    {
+        // The CString's first field is its null-terminated UTF-16 buffer, which is passed as the
+        // new title.
+        SetWindowTextW(*(int*)((ulong)((long)self) + (ulong)128L), *(int*)title);
+    }
+
+    internal static unsafe void cxl(PCDirectoryApp* self)
+    {
+        btj(czg((lz*)((ulong)((long)self) + (ulong)120L)));
+    }
+
+    internal static unsafe void cxm(PCDirectoryApp* self, [MarshalAs(UnmanagedType.U1)] bool mode)
+    {
+        *(bool*)((ulong)((long)self) + (ulong)112L) = mode;
+    }
+
+    internal static unsafe void cxn(PCDirectoryApp* self)
+    {
+        btt(czg((lz*)((ulong)((long)self) + (ulong)120L)));
+    }
+
+    internal static unsafe void cxo(PCDirectoryApp* self, int command)
+    {
+        // SendMessageW returns only after the window has handled the command, which is passed as
+        // the wParam.
+        SendMessageW(*(int*)((ulong)((long)self) + (ulong)128L), 273u, (uint)command, 0);
+    }
+
+    internal static unsafe void cxp(PCDirectoryApp* self, WTL.CString* uri)
+    {
+        bti(czg((lz*)((ulong)((long)self) + (ulong)120L)), uri);
+    }
+
+    internal static unsafe void cxs(PCDirectoryApp* self, WTL.CString* from, WTL.CString* icon)
+    {
+        pr* chatPopup = (pr*)((ulong)((long)self) + (ulong)24L);
+        bool flag = !object.ReferenceEquals((object)dbd(chatPopup), (object)null);
+        if (flag)
+        {
+            dbc(chatPopup).Destroy();
+            dbe(chatPopup, (IxraVan.NewChatMessagePopup)null);
+        }
+        pq* callPopup = (pq*)((ulong)((long)self) + (ulong)28L);
+        // A call popup is created only when none exists and notifications are on. This path plays
+        // no sound, unlike cxu.
+        bool flag2 = object.ReferenceEquals((object)day(callPopup), (object)null) && bvq((ex*)((ulong)((long)self) + (ulong)40L)).ShowNotifications;
+        if (flag2)
+        {
+            *(sbyte*)((ulong)((long)self) + (ulong)113L) = 1;
+            daz(callPopup, new IxraVan.IncomingCallPopup());
+            IxraVan.ChatNotifyViewModel chatNotifyViewModel = new IxraVan.ChatNotifyViewModel();
+            char* ptr = (char*)(*(int*)from);
+            // The CString buffers are copied up to their null terminators, so the view model does
+            // not depend on them afterwards.
+            chatNotifyViewModel.From = new string(ptr);
+            ptr = (char*)(*(int*)icon);
+            chatNotifyViewModel.IconPath = new string(ptr);
+            chatNotifyViewModel.AssetURL = dbm((pu*)((ulong)((long)self) + (ulong)16L));
+            // With ShowActivated false, the WPF popup opens without taking focus.
+            dax(callPopup).ShowActivated = false;
+            dax(callPopup).DataContext = chatNotifyViewModel;
+            msclr.delegate_map.@internal.ma* delegateMap = (msclr.delegate_map.@internal.ma*)((ulong)((long)self) + (ulong)4L);
+            // The owner handed to the delegate map is the object 16 bytes before self. The
+            // handlers are bound to that owner.
+            PCDirectoryApp* owner = (PCDirectoryApp*)((ulong)((long)self) - (ulong)16L);
+            IxraVan.IncomingCallPopup incomingCallPopup2 = dax(callPopup);
+            incomingCallPopup2.OnIncomingCallWindowClicked = (IxraVan.IncomingCallPopup.IncomingCallWindowClicked)Delegate.Combine(incomingCallPopup2.OnIncomingCallWindowClicked, new IxraVan.IncomingCallPopup.IncomingCallWindowClicked(dbq(delegateMap, owner).onIncomingCallClicked));
+            IxraVan.IncomingCallPopup incomingCallPopup3 = dax(callPopup);
+            incomingCallPopup3.OnIncomingCallWindowClosed = (IxraVan.IncomingCallPopup.IncomingCallWindowClosed)Delegate.Combine(incomingCallPopup3.OnIncomingCallWindowClosed, new IxraVan.IncomingCallPopup.IncomingCallWindowClosed(dbq(delegateMap, owner).onIncomingCallClosed));
+            dax(callPopup).Show();
+        }
+    }
+
+    internal static unsafe void cxt(PCDirectoryApp* self, int callsLeft)
+    {
+        // The popup is destroyed and the sound stopped only when no calls remain.
+        bool flag = callsLeft == 0;
+        if (flag)
+        {
+            pq* callPopup = (pq*)((ulong)((long)self) + (ulong)28L);
+            bool flag2 = !object.ReferenceEquals((object)day(callPopup), (object)null);
+            if (flag2)
+            {
+                dax(callPopup).Destroy();
+                daz(callPopup, (IxraVan.IncomingCallPopup)null);
+            }
+            bvq((ex*)((ulong)((long)self) + (ulong)40L)).stopIncomingCallNotificationSound();
+        }
+        *(sbyte*)((ulong)((long)self) + (ulong)113L) = 0;
+    }
+
+    internal static unsafe void cxu(PCDirectoryApp* self, WTL.CString* from, WTL.CString* icon)
+    {
+        // Any chat popup is destroyed first, so a chat popup and a call popup are not shown
+        // together.
+        pr* chatPopup = (pr*)((ulong)((long)self) + (ulong)24L);
+        bool flag = !object.ReferenceEquals((object)dbd(chatPopup), (object)null);
+        if (flag)
+        {
+            dbc(chatPopup).Destroy();
+            dbe(chatPopup, (IxraVan.NewChatMessagePopup)null);
+        }
+        pq* callPopup = (pq*)((ulong)((long)self) + (ulong)28L);
+        bool flag2 = object.ReferenceEquals((object)day(callPopup), (object)null);
+        if (flag2)
+        {
+            ex* settings = (ex*)((ulong)((long)self) + (ulong)40L);
+            // The sound plays whenever no call popup exists, even when ShowNotifications is off
+            // and no popup follows.
+            bvq(settings).playIncomingCallNotificationSound();
+            bool showNotifications = bvq(settings).ShowNotifications;
+            if (showNotifications)
+            {
+                *(sbyte*)((ulong)((long)self) + (ulong)113L) = 1;
+                daz(callPopup, new IxraVan.IncomingCallPopup());
+                IxraVan.ChatNotifyViewModel chatNotifyViewModel = new IxraVan.ChatNotifyViewModel();
+                char* ptr = (char*)(*(int*)from);
+                chatNotifyViewModel.From = new string(ptr);
+                ptr = (char*)(*(int*)icon);
+                chatNotifyViewModel.IconPath = new string(ptr);
+                chatNotifyViewModel.AssetURL = dbm((pu*)((ulong)((long)self) + (ulong)16L));
+                // Only this path marks the view model as a video call.
+                chatNotifyViewModel.IsVideoCall = true;
+                dax(callPopup).ShowActivated = false;
+                dax(callPopup).DataContext = chatNotifyViewModel;
+                msclr.delegate_map.@internal.ma* delegateMap = (msclr.delegate_map.@internal.ma*)((ulong)((long)self) + (ulong)4L);
+                PCDirectoryApp* owner = (PCDirectoryApp*)((ulong)((long)self) - (ulong)16L);
+                IxraVan.IncomingCallPopup incomingCallPopup2 = dax(callPopup);
+                incomingCallPopup2.OnIncomingCallWindowClicked = (IxraVan.IncomingCallPopup.IncomingCallWindowClicked)Delegate.Combine(incomingCallPopup2.OnIncomingCallWindowClicked, new IxraVan.IncomingCallPopup.IncomingCallWindowClicked(dbq(delegateMap, owner).onIncomingCallClicked));
+                IxraVan.IncomingCallPopup incomingCallPopup3 = dax(callPopup);
+                incomingCallPopup3.OnIncomingCallWindowClosed = (IxraVan.IncomingCallPopup.IncomingCallWindowClosed)Delegate.Combine(incomingCallPopup3.OnIncomingCallWindowClosed, new IxraVan.IncomingCallPopup.IncomingCallWindowClosed(dbq(delegateMap, owner).onIncomingCallClosed));
+                dax(callPopup).Show();
+            }
+        }
+    }
+
+    internal static unsafe void cxw(PCDirectoryApp* self, WTL.CString* from, WTL.CString* msg, WTL.CString* icon, WTL.CString* tag, [MarshalAs(UnmanagedType.U1)] bool mute)
+    {
+        // While byte 113 is set by a call popup, chat notifications are dropped entirely: no
+        // sound, no popup and no taskbar flash.
+        bool flag = *(byte*)((ulong)((long)self) + (ulong)113L) == 0;
+        if (flag)
+        {
+            pr* chatPopup = (pr*)((ulong)((long)self) + (ulong)24L);
+            bool flag2 = !object.ReferenceEquals((object)dbd(chatPopup), (object)null);
+            if (flag2)
+            {
+                // The old chat popup is destroyed here. The field is replaced only when a new
+                // popup is built below.
+                dbc(chatPopup).Destroy();
+            }
+            uint tickCount = GetTickCount();
+            // The sound is limited to once per 2000 ms of tick count. With the last sound at
+            // 10000, a message at 11500 is silent and one at 12001 plays.
+            bool flag3 = tickCount > (uint)(*(int*)((ulong)((long)self) + (ulong)264L) + 2000);
+            if (flag3)
+            {
+                bool flag4 = !mute;
+                if (flag4)
+                {
+                    bvq((ex*)((ulong)((long)self) + (ulong)40L)).playNotificationSound();
+                }
+                *(int*)((ulong)((long)self) + (ulong)264L) = (int)tickCount;
+            }
+            bool showNotifications = bvq((ex*)((ulong)((long)self) + (ulong)40L)).ShowNotifications;
+            if (showNotifications)
+            {
+                dbe(chatPopup, new IxraVan.NewChatMessagePopup());
+                IxraVan.ChatNotifyViewModel chatNotifyViewModel = new IxraVan.ChatNotifyViewModel();
+                char* ptr = (char*)(*(int*)from);
+                chatNotifyViewModel.From = new string(ptr);
+                ptr = (char*)(*(int*)msg);
+                chatNotifyViewModel.Message = new string(ptr);
+                ptr = (char*)(*(int*)icon);
+                chatNotifyViewModel.IconPath = new string(ptr);
+                ptr = (char*)(*(int*)tag);
+                chatNotifyViewModel.Tag = new string(ptr);
+                chatNotifyViewModel.AssetURL = dbm((pu*)((ulong)((long)self) + (ulong)16L));
+                dbc(chatPopup).ShowActivated = false;
+                dbc(chatPopup).DataContext = chatNotifyViewModel;
+                msclr.delegate_map.@internal.ma* delegateMap = (msclr.delegate_map.@internal.ma*)((ulong)((long)self) + (ulong)4L);
+                PCDirectoryApp* owner = (PCDirectoryApp*)((ulong)((long)self) - (ulong)16L);
+                IxraVan.NewChatMessagePopup newChatMessagePopup2 = dbc(chatPopup);
+                newChatMessagePopup2.OnNotificationWindowClicked = (IxraVan.NewChatMessagePopup.NotificationWindowClicked)Delegate.Combine(newChatMessagePopup2.OnNotificationWindowClicked, new IxraVan.NewChatMessagePopup.NotificationWindowClicked(dbq(delegateMap, owner).onNotificationClicked));
+                IxraVan.NewChatMessagePopup newChatMessagePopup3 = dbc(chatPopup);
+                newChatMessagePopup3.OnNotificationWindowClosed = (IxraVan.NewChatMessagePopup.NotificationWindowClosed)Delegate.Combine(newChatMessagePopup3.OnNotificationWindowClosed, new IxraVan.NewChatMessagePopup.NotificationWindowClosed(dbq(delegateMap, owner).onNotificationClosed));
+                dbc(chatPopup).Show();
+            }
+            // The taskbar flash depends only on FlashTaskBar, not on ShowNotifications.
+            bool flashTaskBar = bvq((ex*)((ulong)((long)self) + (ulong)40L)).FlashTaskBar;
+            if (flashTaskBar)
+            {
+                cnr((CMainFrame*)((ulong)((long)self) + (ulong)124L));
+            }
+        }
+    }
+
+    internal static unsafe void cxy(PCDirectoryApp* self, WTL.CString* assetURL, [MarshalAs(UnmanagedType.U1)] bool supportsUnifiedPreferences)
+    {
+        *(sbyte*)((ulong)((long)self) + (ulong)12L) = 1;
+        char* ptr = (char*)(*(int*)assetURL);
+        // The asset URL stored here is the one every later popup copies into its view model.
+        dbn((pu*)((ulong)((long)self) + (ulong)16L), new string(ptr));
+        *(bool*)((ulong)((long)self) + (ulong)114L) = supportsUnifiedPreferences;
+        cnv((CMainFrame*)((ulong)((long)self) + (ulong)124L), true);
+    }
+
+    internal static unsafe void cxz(PCDirectoryApp* self)
+    {
+        cnv((CMainFrame*)((ulong)((long)self) + (ulong)124L), false);
+        *(sbyte*)((ulong)((long)self) + (ulong)12L) = 0;
+    }
+}
