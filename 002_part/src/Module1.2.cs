@@ -7,9 +7,6 @@ using IxraVan;
 
 internal partial class Module1
 {
-    private const int HResultOutOfMemory = -2147024882;        // E_OUTOFMEMORY
-    private const int HResultInvalidArgument = -2147024809;    // E_INVALIDARG
-    private const int HResultFail = -2147467259;               // E_FAIL
     private const int HResultArithmeticOverflow = -2147024362; // HRESULT_FROM_WIN32(ERROR_ARITHMETIC_OVERFLOW)
 
     private static void ThrowOnMemmoveError(int errorCode)
@@ -831,13 +828,6 @@ internal partial class Module1
         return cpy(proxyRoot);
     }
 
-    [SecuritySafeCritical]
-    internal static unsafe Preferences GetPreferences(ex* root)
-    {
-        GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)root));
-        return (Preferences)handle.Target;
-    }
-
     internal static unsafe void OnFinalMessage(ATL.me* window, HWND__* hwnd)
     {
     }
@@ -859,7 +849,7 @@ internal partial class Module1
 
     internal static unsafe void DeallocateNode(std.no* node)
     {
-        blw(*(void**)node, 1u, 16u);
+        Deallocate(*(void**)node, 1u, 16u);
     }
 
     internal static unsafe void FreeWindowThunk(ATL.CWndProcThunk* thunk)

@@ -123,7 +123,7 @@ internal partial class Module1
 
     internal static unsafe std.np* crb(std.nq* self, std.np* _Next, std.np* _Prev)
     {
-        std.np* ptr = (std.np*)blv(1u, 16u, true);
+        std.np* ptr = (std.np*)Allocate(1u, 16u, true);
         bool flag = _Next == null;
         if (flag)
         {
@@ -445,7 +445,7 @@ internal partial class Module1
 
     internal static unsafe void cto(std.oq* self)
     {
-        blw(*(int*)self, 1u, 40u);
+        Deallocate((void*)*(int*)self, 1u, 40u);
     }
 
     internal static unsafe void ctt(std.oe* self)
@@ -469,7 +469,7 @@ internal partial class Module1
             first = (uint)(*(int*)self);
             // The block is released with its capacity, not its size, counted in 4-byte units. For
             // example, first 0x1000 and capacity end 0x1020 give 8.
-            blw(first, (uint)((int)((uint)(*(int*)((ulong)((long)self) + (ulong)8L)) - first) >> 2), 4u);
+            Deallocate((void*)first, (uint)((int)((uint)(*(int*)((ulong)((long)self) + (ulong)8L)) - first) >> 2), 4u);
             *(int*)self = 0;
             *(int*)((ulong)((long)self) + (ulong)4L) = 0;
             *(int*)((ulong)((long)self) + (ulong)8L) = 0;
@@ -478,14 +478,14 @@ internal partial class Module1
 
     internal static unsafe void ctw(std.oq* self, std.oo* _Pnode)
     {
-        blw((void*)_Pnode, 1u, 40u);
+        Deallocate((void*)_Pnode, 1u, 40u);
     }
 
     internal static unsafe void ctx(std.oe* self, uint _Count)
     {
         // _Count must be at least the current element count, because every element between first
         // and end is copied into the new block.
-        od* ptr = (od*)blv(_Count, 4u, true);
+        od* ptr = (od*)Allocate(_Count, 4u, true);
         cuf((od*)(*(int*)self), (od*)(*(int*)((ulong)((long)self) + (ulong)4L)), ptr, (std.op*)self);
         int num = *(int*)((ulong)((long)self) + (ulong)4L);
         int num2 = *(int*)self;
@@ -508,7 +508,7 @@ internal partial class Module1
                 while (current != end);
             }
             num2 = *(int*)self;
-            blw(num2, (uint)(*(int*)((ulong)((long)self) + (ulong)8L) - num2 >> 2), 4u);
+            Deallocate((void*)num2, (uint)(*(int*)((ulong)((long)self) + (ulong)8L) - num2 >> 2), 4u);
         }
         *(int*)((ulong)((long)self) + (ulong)8L) = (int)((int)_Count * 4 + (long)ptr);
         *(int*)((ulong)((long)self) + (ulong)4L) = (int)((int)num3 * 4 + (long)ptr);
@@ -519,7 +519,7 @@ internal partial class Module1
     {
         // This builds a 40-byte node whose three links all refer to the node itself. The flag
         // bytes at 12 and 13 are set to 1, which cui never does for its nodes.
-        std.oo* ptr = (std.oo*)blv(1u, 40u, true);
+        std.oo* ptr = (std.oo*)Allocate(1u, 40u, true);
         bool flag = ptr != null;
         if (flag)
         {
@@ -559,7 +559,7 @@ internal partial class Module1
     {
         // This builds a 40-byte node whose three links all refer to the node stored at offset 0 of
         // self. The flag bytes are left as allocated.
-        std.oo* ptr = (std.oo*)blv(1u, 40u, true);
+        std.oo* ptr = (std.oo*)Allocate(1u, 40u, true);
         bool flag = ptr != null;
         if (flag)
         {
@@ -758,23 +758,23 @@ internal partial class Module1
         {
             // A window is created only when none is held, so repeated show requests never stack
             // windows.
-            bool flag2 = object.ReferenceEquals((object)dbi(waitingWindow), (object)null);
+            bool flag2 = object.ReferenceEquals((object)GetWaitingForConnectionWindow(waitingWindow), (object)null);
             if (flag2)
             {
-                dbj(waitingWindow, new IxraVan.WaitingForConnectionWindow());
-                dbh(waitingWindow).Show();
-                dbh(waitingWindow).Activate();
+                SetWaitingForConnectionWindow(waitingWindow, new IxraVan.WaitingForConnectionWindow());
+                AccessWaitingForConnectionWindow(waitingWindow).Show();
+                AccessWaitingForConnectionWindow(waitingWindow).Activate();
             }
         }
         else
         {
-            bool flag3 = !object.ReferenceEquals((object)dbi(waitingWindow), (object)null);
+            bool flag3 = !object.ReferenceEquals((object)GetWaitingForConnectionWindow(waitingWindow), (object)null);
             if (flag3)
             {
-                dbh(waitingWindow).Close();
+                AccessWaitingForConnectionWindow(waitingWindow).Close();
                 // A closed WPF window cannot be shown again, so the field is cleared and the next
                 // show creates a new window.
-                dbj(waitingWindow, (IxraVan.WaitingForConnectionWindow)null);
+                SetWaitingForConnectionWindow(waitingWindow, (IxraVan.WaitingForConnectionWindow)null);
             }
         }
     }
@@ -786,53 +786,53 @@ internal partial class Module1
         bool flag = afterTime == 0.0;
         if (flag)
         {
-            buh(czg((lz*)((ulong)((long)self) + (ulong)120L)));
+            buh(GetBrowserProcessHandler((lz*)((ulong)((long)self) + (ulong)120L)));
         }
         else
         {
-            cnt((CMainFrame*)((ulong)((long)self) + (ulong)124L), afterTime);
+            StartTimerAfter((CMainFrame*)((ulong)((long)self) + (ulong)124L), afterTime);
         }
     }
 
     internal static unsafe void cxd(PCDirectoryApp* self)
     {
-        cnq((CMainFrame*)((ulong)((long)self) + (ulong)124L));
+        RestoreAndActivate((CMainFrame*)((ulong)((long)self) + (ulong)124L));
     }
 
     internal static unsafe void cxe(PCDirectoryApp* self, WTL.CString* tag)
     {
-        btq(czg((lz*)((ulong)((long)self) + (ulong)120L)), tag);
+        btq(GetBrowserProcessHandler((lz*)((ulong)((long)self) + (ulong)120L)), tag);
     }
 
     internal static unsafe void cxf(PCDirectoryApp* self)
     {
         // Each held window is activated only if present, with the waiting window last.
-        btg(czg((lz*)((ulong)((long)self) + (ulong)120L)), true);
-        bool flag = !object.ReferenceEquals((object)czx((pk*)((ulong)((long)self) + (ulong)56L)), (object)null);
+        btg(GetBrowserProcessHandler((lz*)((ulong)((long)self) + (ulong)120L)), true);
+        bool flag = !object.ReferenceEquals((object)GetSelectShare((pk*)((ulong)((long)self) + (ulong)56L)), (object)null);
         if (flag)
         {
-            czw((pk*)((ulong)((long)self) + (ulong)56L)).Activate();
+            AccessSelectShare((pk*)((ulong)((long)self) + (ulong)56L)).Activate();
         }
-        bool flag2 = !object.ReferenceEquals((object)czs((pj*)((ulong)((long)self) + (ulong)60L)), (object)null);
+        bool flag2 = !object.ReferenceEquals((object)GetGeolocationPermissionWindow((pj*)((ulong)((long)self) + (ulong)60L)), (object)null);
         if (flag2)
         {
-            czr((pj*)((ulong)((long)self) + (ulong)60L)).Activate();
+            AccessGeolocationPermissionWindow((pj*)((ulong)((long)self) + (ulong)60L)).Activate();
         }
-        bool flag3 = !object.ReferenceEquals((object)dbi((ps*)((ulong)((long)self) + (ulong)20L)), (object)null);
+        bool flag3 = !object.ReferenceEquals((object)GetWaitingForConnectionWindow((ps*)((ulong)((long)self) + (ulong)20L)), (object)null);
         if (flag3)
         {
-            dbh((ps*)((ulong)((long)self) + (ulong)20L)).Activate();
+            AccessWaitingForConnectionWindow((ps*)((ulong)((long)self) + (ulong)20L)).Activate();
         }
     }
 
     internal static unsafe void cxi(PCDirectoryApp* self)
     {
-        btg(czg((lz*)((ulong)((long)self) + (ulong)120L)), false);
+        btg(GetBrowserProcessHandler((lz*)((ulong)((long)self) + (ulong)120L)), false);
     }
 
     internal static unsafe void cxj(PCDirectoryApp* self)
     {
-        bts(czg((lz*)((ulong)((long)self) + (ulong)120L)));
+        bts(GetBrowserProcessHandler((lz*)((ulong)((long)self) + (ulong)120L)));
     }
 
     internal static unsafe void cxk(PCDirectoryApp* self, WTL.CString* title)
@@ -844,7 +844,7 @@ internal partial class Module1
 
     internal static unsafe void cxl(PCDirectoryApp* self)
     {
-        btj(czg((lz*)((ulong)((long)self) + (ulong)120L)));
+        btj(GetBrowserProcessHandler((lz*)((ulong)((long)self) + (ulong)120L)));
     }
 
     internal static unsafe void cxm(PCDirectoryApp* self, [MarshalAs(UnmanagedType.U1)] bool mode)
@@ -854,7 +854,7 @@ internal partial class Module1
 
     internal static unsafe void cxn(PCDirectoryApp* self)
     {
-        btt(czg((lz*)((ulong)((long)self) + (ulong)120L)));
+        btt(GetBrowserProcessHandler((lz*)((ulong)((long)self) + (ulong)120L)));
     }
 
     internal static unsafe void cxo(PCDirectoryApp* self, int command)
@@ -866,26 +866,26 @@ internal partial class Module1
 
     internal static unsafe void cxp(PCDirectoryApp* self, WTL.CString* uri)
     {
-        bti(czg((lz*)((ulong)((long)self) + (ulong)120L)), uri);
+        bti(GetBrowserProcessHandler((lz*)((ulong)((long)self) + (ulong)120L)), uri);
     }
 
     internal static unsafe void cxs(PCDirectoryApp* self, WTL.CString* from, WTL.CString* icon)
     {
         pr* chatPopup = (pr*)((ulong)((long)self) + (ulong)24L);
-        bool flag = !object.ReferenceEquals((object)dbd(chatPopup), (object)null);
+        bool flag = !object.ReferenceEquals((object)GetNewChatMessagePopup(chatPopup), (object)null);
         if (flag)
         {
-            dbc(chatPopup).Destroy();
-            dbe(chatPopup, (IxraVan.NewChatMessagePopup)null);
+            AccessNewChatMessagePopup(chatPopup).Destroy();
+            SetNewChatMessagePopup(chatPopup, (IxraVan.NewChatMessagePopup)null);
         }
         pq* callPopup = (pq*)((ulong)((long)self) + (ulong)28L);
         // A call popup is created only when none exists and notifications are on. This path plays
         // no sound, unlike cxu.
-        bool flag2 = object.ReferenceEquals((object)day(callPopup), (object)null) && bvq((ex*)((ulong)((long)self) + (ulong)40L)).ShowNotifications;
+        bool flag2 = object.ReferenceEquals((object)GetIncomingCallPopup(callPopup), (object)null) && GetPreferences((ex*)((ulong)((long)self) + (ulong)40L)).ShowNotifications;
         if (flag2)
         {
             *(sbyte*)((ulong)((long)self) + (ulong)113L) = 1;
-            daz(callPopup, new IxraVan.IncomingCallPopup());
+            SetIncomingCallPopup(callPopup, new IxraVan.IncomingCallPopup());
             IxraVan.ChatNotifyViewModel chatNotifyViewModel = new IxraVan.ChatNotifyViewModel();
             char* ptr = (char*)(*(int*)from);
             // The CString buffers are copied up to their null terminators, so the view model does
@@ -893,19 +893,19 @@ internal partial class Module1
             chatNotifyViewModel.From = new string(ptr);
             ptr = (char*)(*(int*)icon);
             chatNotifyViewModel.IconPath = new string(ptr);
-            chatNotifyViewModel.AssetURL = dbm((pu*)((ulong)((long)self) + (ulong)16L));
+            chatNotifyViewModel.AssetURL = GetRootString((pu*)((ulong)((long)self) + (ulong)16L));
             // With ShowActivated false, the WPF popup opens without taking focus.
-            dax(callPopup).ShowActivated = false;
-            dax(callPopup).DataContext = chatNotifyViewModel;
+            AccessIncomingCallPopup(callPopup).ShowActivated = false;
+            AccessIncomingCallPopup(callPopup).DataContext = chatNotifyViewModel;
             msclr.delegate_map.@internal.ma* delegateMap = (msclr.delegate_map.@internal.ma*)((ulong)((long)self) + (ulong)4L);
             // The owner handed to the delegate map is the object 16 bytes before self. The
             // handlers are bound to that owner.
             PCDirectoryApp* owner = (PCDirectoryApp*)((ulong)((long)self) - (ulong)16L);
-            IxraVan.IncomingCallPopup incomingCallPopup2 = dax(callPopup);
-            incomingCallPopup2.OnIncomingCallWindowClicked = (IxraVan.IncomingCallPopup.IncomingCallWindowClicked)Delegate.Combine(incomingCallPopup2.OnIncomingCallWindowClicked, new IxraVan.IncomingCallPopup.IncomingCallWindowClicked(dbq(delegateMap, owner).onIncomingCallClicked));
-            IxraVan.IncomingCallPopup incomingCallPopup3 = dax(callPopup);
-            incomingCallPopup3.OnIncomingCallWindowClosed = (IxraVan.IncomingCallPopup.IncomingCallWindowClosed)Delegate.Combine(incomingCallPopup3.OnIncomingCallWindowClosed, new IxraVan.IncomingCallPopup.IncomingCallWindowClosed(dbq(delegateMap, owner).onIncomingCallClosed));
-            dax(callPopup).Show();
+            IxraVan.IncomingCallPopup incomingCallPopup2 = AccessIncomingCallPopup(callPopup);
+            incomingCallPopup2.OnIncomingCallWindowClicked = (IxraVan.IncomingCallPopup.IncomingCallWindowClicked)Delegate.Combine(incomingCallPopup2.OnIncomingCallWindowClicked, new IxraVan.IncomingCallPopup.IncomingCallWindowClicked(GetOrCreateDelegateProxy(delegateMap, owner).onIncomingCallClicked));
+            IxraVan.IncomingCallPopup incomingCallPopup3 = AccessIncomingCallPopup(callPopup);
+            incomingCallPopup3.OnIncomingCallWindowClosed = (IxraVan.IncomingCallPopup.IncomingCallWindowClosed)Delegate.Combine(incomingCallPopup3.OnIncomingCallWindowClosed, new IxraVan.IncomingCallPopup.IncomingCallWindowClosed(GetOrCreateDelegateProxy(delegateMap, owner).onIncomingCallClosed));
+            AccessIncomingCallPopup(callPopup).Show();
         }
     }
 
@@ -916,13 +916,13 @@ internal partial class Module1
         if (flag)
         {
             pq* callPopup = (pq*)((ulong)((long)self) + (ulong)28L);
-            bool flag2 = !object.ReferenceEquals((object)day(callPopup), (object)null);
+            bool flag2 = !object.ReferenceEquals((object)GetIncomingCallPopup(callPopup), (object)null);
             if (flag2)
             {
-                dax(callPopup).Destroy();
-                daz(callPopup, (IxraVan.IncomingCallPopup)null);
+                AccessIncomingCallPopup(callPopup).Destroy();
+                SetIncomingCallPopup(callPopup, (IxraVan.IncomingCallPopup)null);
             }
-            bvq((ex*)((ulong)((long)self) + (ulong)40L)).stopIncomingCallNotificationSound();
+            GetPreferences((ex*)((ulong)((long)self) + (ulong)40L)).stopIncomingCallNotificationSound();
         }
         *(sbyte*)((ulong)((long)self) + (ulong)113L) = 0;
     }
@@ -932,42 +932,42 @@ internal partial class Module1
         // Any chat popup is destroyed first, so a chat popup and a call popup are not shown
         // together.
         pr* chatPopup = (pr*)((ulong)((long)self) + (ulong)24L);
-        bool flag = !object.ReferenceEquals((object)dbd(chatPopup), (object)null);
+        bool flag = !object.ReferenceEquals((object)GetNewChatMessagePopup(chatPopup), (object)null);
         if (flag)
         {
-            dbc(chatPopup).Destroy();
-            dbe(chatPopup, (IxraVan.NewChatMessagePopup)null);
+            AccessNewChatMessagePopup(chatPopup).Destroy();
+            SetNewChatMessagePopup(chatPopup, (IxraVan.NewChatMessagePopup)null);
         }
         pq* callPopup = (pq*)((ulong)((long)self) + (ulong)28L);
-        bool flag2 = object.ReferenceEquals((object)day(callPopup), (object)null);
+        bool flag2 = object.ReferenceEquals((object)GetIncomingCallPopup(callPopup), (object)null);
         if (flag2)
         {
             ex* settings = (ex*)((ulong)((long)self) + (ulong)40L);
             // The sound plays whenever no call popup exists, even when ShowNotifications is off
             // and no popup follows.
-            bvq(settings).playIncomingCallNotificationSound();
-            bool showNotifications = bvq(settings).ShowNotifications;
+            GetPreferences(settings).playIncomingCallNotificationSound();
+            bool showNotifications = GetPreferences(settings).ShowNotifications;
             if (showNotifications)
             {
                 *(sbyte*)((ulong)((long)self) + (ulong)113L) = 1;
-                daz(callPopup, new IxraVan.IncomingCallPopup());
+                SetIncomingCallPopup(callPopup, new IxraVan.IncomingCallPopup());
                 IxraVan.ChatNotifyViewModel chatNotifyViewModel = new IxraVan.ChatNotifyViewModel();
                 char* ptr = (char*)(*(int*)from);
                 chatNotifyViewModel.From = new string(ptr);
                 ptr = (char*)(*(int*)icon);
                 chatNotifyViewModel.IconPath = new string(ptr);
-                chatNotifyViewModel.AssetURL = dbm((pu*)((ulong)((long)self) + (ulong)16L));
+                chatNotifyViewModel.AssetURL = GetRootString((pu*)((ulong)((long)self) + (ulong)16L));
                 // Only this path marks the view model as a video call.
                 chatNotifyViewModel.IsVideoCall = true;
-                dax(callPopup).ShowActivated = false;
-                dax(callPopup).DataContext = chatNotifyViewModel;
+                AccessIncomingCallPopup(callPopup).ShowActivated = false;
+                AccessIncomingCallPopup(callPopup).DataContext = chatNotifyViewModel;
                 msclr.delegate_map.@internal.ma* delegateMap = (msclr.delegate_map.@internal.ma*)((ulong)((long)self) + (ulong)4L);
                 PCDirectoryApp* owner = (PCDirectoryApp*)((ulong)((long)self) - (ulong)16L);
-                IxraVan.IncomingCallPopup incomingCallPopup2 = dax(callPopup);
-                incomingCallPopup2.OnIncomingCallWindowClicked = (IxraVan.IncomingCallPopup.IncomingCallWindowClicked)Delegate.Combine(incomingCallPopup2.OnIncomingCallWindowClicked, new IxraVan.IncomingCallPopup.IncomingCallWindowClicked(dbq(delegateMap, owner).onIncomingCallClicked));
-                IxraVan.IncomingCallPopup incomingCallPopup3 = dax(callPopup);
-                incomingCallPopup3.OnIncomingCallWindowClosed = (IxraVan.IncomingCallPopup.IncomingCallWindowClosed)Delegate.Combine(incomingCallPopup3.OnIncomingCallWindowClosed, new IxraVan.IncomingCallPopup.IncomingCallWindowClosed(dbq(delegateMap, owner).onIncomingCallClosed));
-                dax(callPopup).Show();
+                IxraVan.IncomingCallPopup incomingCallPopup2 = AccessIncomingCallPopup(callPopup);
+                incomingCallPopup2.OnIncomingCallWindowClicked = (IxraVan.IncomingCallPopup.IncomingCallWindowClicked)Delegate.Combine(incomingCallPopup2.OnIncomingCallWindowClicked, new IxraVan.IncomingCallPopup.IncomingCallWindowClicked(GetOrCreateDelegateProxy(delegateMap, owner).onIncomingCallClicked));
+                IxraVan.IncomingCallPopup incomingCallPopup3 = AccessIncomingCallPopup(callPopup);
+                incomingCallPopup3.OnIncomingCallWindowClosed = (IxraVan.IncomingCallPopup.IncomingCallWindowClosed)Delegate.Combine(incomingCallPopup3.OnIncomingCallWindowClosed, new IxraVan.IncomingCallPopup.IncomingCallWindowClosed(GetOrCreateDelegateProxy(delegateMap, owner).onIncomingCallClosed));
+                AccessIncomingCallPopup(callPopup).Show();
             }
         }
     }
@@ -980,12 +980,12 @@ internal partial class Module1
         if (flag)
         {
             pr* chatPopup = (pr*)((ulong)((long)self) + (ulong)24L);
-            bool flag2 = !object.ReferenceEquals((object)dbd(chatPopup), (object)null);
+            bool flag2 = !object.ReferenceEquals((object)GetNewChatMessagePopup(chatPopup), (object)null);
             if (flag2)
             {
                 // The old chat popup is destroyed here. The field is replaced only when a new
                 // popup is built below.
-                dbc(chatPopup).Destroy();
+                AccessNewChatMessagePopup(chatPopup).Destroy();
             }
             uint tickCount = GetTickCount();
             // The sound is limited to once per 2000 ms of tick count. With the last sound at
@@ -996,14 +996,14 @@ internal partial class Module1
                 bool flag4 = !mute;
                 if (flag4)
                 {
-                    bvq((ex*)((ulong)((long)self) + (ulong)40L)).playNotificationSound();
+                    GetPreferences((ex*)((ulong)((long)self) + (ulong)40L)).playNotificationSound();
                 }
                 *(int*)((ulong)((long)self) + (ulong)264L) = (int)tickCount;
             }
-            bool showNotifications = bvq((ex*)((ulong)((long)self) + (ulong)40L)).ShowNotifications;
+            bool showNotifications = GetPreferences((ex*)((ulong)((long)self) + (ulong)40L)).ShowNotifications;
             if (showNotifications)
             {
-                dbe(chatPopup, new IxraVan.NewChatMessagePopup());
+                SetNewChatMessagePopup(chatPopup, new IxraVan.NewChatMessagePopup());
                 IxraVan.ChatNotifyViewModel chatNotifyViewModel = new IxraVan.ChatNotifyViewModel();
                 char* ptr = (char*)(*(int*)from);
                 chatNotifyViewModel.From = new string(ptr);
@@ -1013,19 +1013,19 @@ internal partial class Module1
                 chatNotifyViewModel.IconPath = new string(ptr);
                 ptr = (char*)(*(int*)tag);
                 chatNotifyViewModel.Tag = new string(ptr);
-                chatNotifyViewModel.AssetURL = dbm((pu*)((ulong)((long)self) + (ulong)16L));
-                dbc(chatPopup).ShowActivated = false;
-                dbc(chatPopup).DataContext = chatNotifyViewModel;
+                chatNotifyViewModel.AssetURL = GetRootString((pu*)((ulong)((long)self) + (ulong)16L));
+                AccessNewChatMessagePopup(chatPopup).ShowActivated = false;
+                AccessNewChatMessagePopup(chatPopup).DataContext = chatNotifyViewModel;
                 msclr.delegate_map.@internal.ma* delegateMap = (msclr.delegate_map.@internal.ma*)((ulong)((long)self) + (ulong)4L);
                 PCDirectoryApp* owner = (PCDirectoryApp*)((ulong)((long)self) - (ulong)16L);
-                IxraVan.NewChatMessagePopup newChatMessagePopup2 = dbc(chatPopup);
-                newChatMessagePopup2.OnNotificationWindowClicked = (IxraVan.NewChatMessagePopup.NotificationWindowClicked)Delegate.Combine(newChatMessagePopup2.OnNotificationWindowClicked, new IxraVan.NewChatMessagePopup.NotificationWindowClicked(dbq(delegateMap, owner).onNotificationClicked));
-                IxraVan.NewChatMessagePopup newChatMessagePopup3 = dbc(chatPopup);
-                newChatMessagePopup3.OnNotificationWindowClosed = (IxraVan.NewChatMessagePopup.NotificationWindowClosed)Delegate.Combine(newChatMessagePopup3.OnNotificationWindowClosed, new IxraVan.NewChatMessagePopup.NotificationWindowClosed(dbq(delegateMap, owner).onNotificationClosed));
-                dbc(chatPopup).Show();
+                IxraVan.NewChatMessagePopup newChatMessagePopup2 = AccessNewChatMessagePopup(chatPopup);
+                newChatMessagePopup2.OnNotificationWindowClicked = (IxraVan.NewChatMessagePopup.NotificationWindowClicked)Delegate.Combine(newChatMessagePopup2.OnNotificationWindowClicked, new IxraVan.NewChatMessagePopup.NotificationWindowClicked(GetOrCreateDelegateProxy(delegateMap, owner).onNotificationClicked));
+                IxraVan.NewChatMessagePopup newChatMessagePopup3 = AccessNewChatMessagePopup(chatPopup);
+                newChatMessagePopup3.OnNotificationWindowClosed = (IxraVan.NewChatMessagePopup.NotificationWindowClosed)Delegate.Combine(newChatMessagePopup3.OnNotificationWindowClosed, new IxraVan.NewChatMessagePopup.NotificationWindowClosed(GetOrCreateDelegateProxy(delegateMap, owner).onNotificationClosed));
+                AccessNewChatMessagePopup(chatPopup).Show();
             }
             // The taskbar flash depends only on FlashTaskBar, not on ShowNotifications.
-            bool flashTaskBar = bvq((ex*)((ulong)((long)self) + (ulong)40L)).FlashTaskBar;
+            bool flashTaskBar = GetPreferences((ex*)((ulong)((long)self) + (ulong)40L)).FlashTaskBar;
             if (flashTaskBar)
             {
                 cnr((CMainFrame*)((ulong)((long)self) + (ulong)124L));
@@ -1038,14 +1038,14 @@ internal partial class Module1
         *(sbyte*)((ulong)((long)self) + (ulong)12L) = 1;
         char* ptr = (char*)(*(int*)assetURL);
         // The asset URL stored here is the one every later popup copies into its view model.
-        dbn((pu*)((ulong)((long)self) + (ulong)16L), new string(ptr));
+        SetRootString((pu*)((ulong)((long)self) + (ulong)16L), new string(ptr));
         *(bool*)((ulong)((long)self) + (ulong)114L) = supportsUnifiedPreferences;
-        cnv((CMainFrame*)((ulong)((long)self) + (ulong)124L), true);
+        SetRegistered((CMainFrame*)((ulong)((long)self) + (ulong)124L), true);
     }
 
     internal static unsafe void cxz(PCDirectoryApp* self)
     {
-        cnv((CMainFrame*)((ulong)((long)self) + (ulong)124L), false);
+        SetRegistered((CMainFrame*)((ulong)((long)self) + (ulong)124L), false);
         *(sbyte*)((ulong)((long)self) + (ulong)12L) = 0;
     }
 }

@@ -33,7 +33,7 @@ internal partial class Module1
             // The DataContext is set only on a new instance, so an open window keeps the context
             // it was given when it was created.
             SetAdvancedPreferencesWindow(windowRoot, new AdvancedPreferencesWindow());
-            ((System.Windows.FrameworkElement)AccessAdvancedPreferencesWindow(windowRoot)).DataContext = cpl((ex*)((long)app + 40L));
+            ((System.Windows.FrameworkElement)AccessAdvancedPreferencesWindow(windowRoot)).DataContext = GetPreferences((ex*)((long)app + 40L));
         }
 
         ((System.Windows.Window)AccessAdvancedPreferencesWindow(windowRoot)).Show();
@@ -47,7 +47,7 @@ internal partial class Module1
     internal static unsafe void SetCount(PCDirectoryApp* app, int count)
     {
         *((int*)((long)app + 108L)) = count;
-        cns((CMainFrame*)((long)app + 124L), count);
+        UpdateCount((CMainFrame*)((long)app + 124L), count);
     }
 
     /// <summary>
@@ -197,7 +197,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void DestroyEntry(std.pc* entry)
     {
-        brf((WTL.CString*)((long)entry + 4L));
+        ReleaseStringData((WTL.CString*)((long)entry + 4L));
     }
 
     /// <summary>
@@ -862,7 +862,7 @@ internal partial class Module1
 
     internal static unsafe void DeallocateElement(std.py* allocator)
     {
-        blw(*((void**)((void*)allocator)), 1U, 24U);
+        Deallocate(*((void**)((void*)allocator)), 1U, 24U);
     }
 
     /// <summary>
