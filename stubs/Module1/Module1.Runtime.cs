@@ -43,7 +43,7 @@ internal unsafe partial class Module1
             *(int*)str = ye;
             return 1;
         }
-        int* header = (int*)@new((uint)(12 + (length + 1) * 2));
+        int* header = (int*)malloc((uint)(12 + (length + 1) * 2));
         if (header == null)
         {
             return 0;
@@ -59,7 +59,7 @@ internal unsafe partial class Module1
     // WTL CString block free
     internal static void dhm(int block)
     {
-        delete((void*)block);
+        free((void*)block);
     }
 
     // memcpy_s
