@@ -41,8 +41,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The count is stored at offset 108 first. Only then is cns called with the frame at offset
-    /// 124.
+    /// The count is stored at offset 108 first. Only then is UpdateCount called with the frame at
+    /// offset 124.
     /// </summary>
     internal static unsafe void SetCount(PCDirectoryApp* app, int count)
     {
@@ -193,7 +193,7 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The CString at offset 4 inside the entry is passed to brf.
+    /// The CString at offset 4 inside the entry is passed to ReleaseStringData.
     /// </summary>
     internal static unsafe void DestroyEntry(std.pc* entry)
     {
