@@ -640,7 +640,7 @@ namespace std
     {
     }
 
-    [StructLayout(LayoutKind.Sequential)]
+    [StructLayout(LayoutKind.Sequential, Size = 4)]
     internal struct nf
     {
     }

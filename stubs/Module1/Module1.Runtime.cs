@@ -342,7 +342,7 @@ internal unsafe partial class Module1
     // list::_Insert of one 8-byte value before where.
     internal static void crc(std.ni* list, std.nf where, std.nh* value)
     {
-        std.np* next = *(std.np**)&where;
+        std.np* next = (std.np*)(*(int*)&where);
         std.np* node = crb((std.nq*)list, next, (std.np*)(*(int*)((byte*)next + 4)));
         *(long*)((byte*)node + 8) = *(long*)value;
         *(int*)((byte*)list + 4) = *(int*)((byte*)list + 4) + 1;
