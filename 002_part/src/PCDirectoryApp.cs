@@ -103,14 +103,22 @@ internal partial class Module1
     internal static unsafe void OnNotificationClicked(PCDirectoryApp* app, object sender, EventArgs e)
     {
         cxd(app);
-        string tag = ((ChatNotifyViewModel)((NewChatMessagePopup)sender).DataContext).Tag ?? "";
+        int tag = NewCString(((ChatNotifyViewModel)((NewChatMessagePopup)sender).DataContext).Tag ?? "");
+        cxe(app, (WTL.CString*)&tag);
+        ReleaseStringData((WTL.CString*)&tag);
+    }
+
+    /// <summary>
+    /// A WTL CString holding a copy of the text; the caller releases it with ReleaseStringData.
+    /// </summary>
+    internal static unsafe int NewCString(string text)
+    {
         int str = ye;
-        fixed (char* chars = tag)
+        fixed (char* chars = text)
         {
-            ConcatCopy((WTL.CString*)&str, 0, null, tag.Length, chars);
+            ConcatCopy((WTL.CString*)&str, 0, null, text.Length, chars);
         }
-        cxe(app, (WTL.CString*)&str);
-        ReleaseStringData((WTL.CString*)&str);
+        return str;
     }
 
     internal static unsafe void OnNotificationClosed(PCDirectoryApp* app, object sender, EventArgs e)

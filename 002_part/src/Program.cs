@@ -28,10 +28,6 @@ internal partial class Module1
         {
             // WNDCLASSEXW: size, window procedure, instance, background (COLOR_WINDOW + 1), class name.
             int* windowClass = stackalloc int[12];
-            for (int i = 0; i < 12; i++)
-            {
-                windowClass[i] = 0;
-            }
             windowClass[0] = 48;
             windowClass[2] = (int)Marshal.GetFunctionPointerForDelegate(mainFrameProc);
             windowClass[5] = (int)instance;
@@ -42,12 +38,7 @@ internal partial class Module1
         CMainFrame* frame = (CMainFrame*)((long)g_pcDirectoryApp + 124L);
         *((int*)((long)frame + 4L)) = (int)CreateWindowExW(0u, "ZenreFenMainFrame", "ZenreFen Directory", 0x00CF0000u, int.MinValue, int.MinValue, int.MinValue, int.MinValue, null, null, instance, null); // WS_OVERLAPPEDWINDOW, CW_USEDEFAULT
 
-        string url = GetPreferences((ex*)((long)g_pcDirectoryApp + 40L)).GetInitialURL();
-        int uri = ye;
-        fixed (char* chars = url)
-        {
-            ConcatCopy((WTL.CString*)&uri, 0, null, url.Length, chars);
-        }
+        int uri = NewCString(GetPreferences((ex*)((long)g_pcDirectoryApp + 40L)).GetInitialURL());
         cxp(g_pcDirectoryApp, (WTL.CString*)&uri);
         ReleaseStringData((WTL.CString*)&uri);
 

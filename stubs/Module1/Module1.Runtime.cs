@@ -165,10 +165,6 @@ internal unsafe partial class Module1
     internal static void cmt(int id, WTL.CUpdateUIBase._AtlUpdateUIData* data, uint menu)
     {
         int* info = stackalloc int[12];
-        for (int i = 0; i < 12; i++)
-        {
-            info[i] = 0;
-        }
         ushort state = *(ushort*)data;
         info[0] = 48;
         info[1] = 1; // MIIM_STATE
