@@ -34,6 +34,10 @@ namespace Security.Tests
 
             Assert.Equal(new[] { "/d", "/b", "/d" }, items.Select(i => i.FullPath));
             Assert.Equal(new[] { 50, 0, 0 }, items.Select(i => i.Percentage));
+
+            // Opening a download whose file is not there yet leaves the client running.
+            var proxy = Module1.GetOrCreateDelegateProxy((msclr.delegate_map.@internal.ma*)((long)app + 4L), (PCDirectoryApp*)((long)app - 16L));
+            proxy.onDownloadEvent(items[0], EventArgs.Empty);
         }
 
         [Fact]

@@ -559,9 +559,9 @@ namespace IxraVan
         }
 
         /// <summary>
-        /// Removes every .lnk in the user's Startup folder whose path ends in "ZenreFen.lnk" or
-        /// "ZenreFen Directory.lnk". The match is case-sensitive, so "MyZenreFen.lnk" would also be
-        /// deleted.
+        /// Removes the .lnk files in the user's Startup folder named exactly "ZenreFen.lnk" or
+        /// "ZenreFen Directory.lnk". The match is case-sensitive, and a longer name such as
+        /// "MyZenreFen.lnk" is kept.
         /// </summary>
         private void DeleteStartupFolderShortcuts()
         {
@@ -573,7 +573,7 @@ namespace IxraVan
             string l = "ZenreFen Directory.lnk";
             foreach (var x in linkfiles)
             {
-                if (x.FullName.EndsWith(pat) || x.FullName.EndsWith(l))
+                if (x.Name == pat || x.Name == l)
                 {
                     System.IO.File.Delete(x.FullName);
                 }

@@ -2,6 +2,7 @@ using IxraVan;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -135,9 +136,19 @@ internal partial class Module1
         cxt(app, 0);
     }
 
+    /// <summary>
+    /// Opens the file through the shell. A file that is not there yet, or that no program opens,
+    /// is skipped, so the double-click does not end the client.
+    /// </summary>
     internal static unsafe void OnDownloadEvent(PCDirectoryApp* app, object sender, EventArgs e)
     {
-        Process.Start(((DownloadItem)sender).FullPath);
+        try
+        {
+            Process.Start(((DownloadItem)sender).FullPath);
+        }
+        catch (Win32Exception)
+        {
+        }
     }
 
     internal static unsafe void cnf(CMainFrame* frame, [MarshalAs(UnmanagedType.U1)] bool show)
