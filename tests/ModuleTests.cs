@@ -60,7 +60,7 @@ namespace Security.Tests
             byte* driver = stackalloc byte[24];
             for (int i = 0; i < 24; i++) driver[i] = 0xAA;
 
-            Module1.crv((i3qos.QosDriver*)driver);
+            Module1.ConstructQosDriver((i3qos.QosDriver*)driver);
             Assert.Equal(0, driver[0]);
             Assert.Equal(0, *(int*)(driver + 4));
             Assert.Equal(-1L, *(long*)(driver + 8));
@@ -68,7 +68,7 @@ namespace Security.Tests
             Assert.Equal(-1, *(int*)(driver + 20));
 
             driver[0] = 1;
-            Module1.crw((i3qos.QosDriver*)driver);
+            Module1.DestroyQosDriver((i3qos.QosDriver*)driver);
             Assert.Equal(0, driver[0]);
             Assert.Equal(-1, *(int*)(driver + 20));
         }
@@ -79,7 +79,7 @@ namespace Security.Tests
             short* filter = stackalloc short[28];
             for (int i = 0; i < 28; i++) filter[i] = -1;
 
-            Module1.cru((i3qos.QosDriver.QosFlowFilter*)filter);
+            Module1.ConstructQosFlowFilter((i3qos.QosDriver.QosFlowFilter*)filter);
 
             int[] cleared = { 0, 2, 12, 13, 14, 24, 25 };
             for (int i = 0; i < 28; i++) Assert.Equal(cleared.Contains(i) ? 0 : -1, filter[i]);
@@ -92,18 +92,18 @@ namespace Security.Tests
             for (int i = 0; i < 20; i++) address[i] = 0;
 
             *(ushort*)address = 2;
-            Assert.True(Module1.crt((i3qos.IpAddress*)address));
+            Assert.True(Module1.IsUnspecified((i3qos.IpAddress*)address));
             *(ushort*)address = 23;
-            Assert.True(Module1.crt((i3qos.IpAddress*)address));
+            Assert.True(Module1.IsUnspecified((i3qos.IpAddress*)address));
             *(ushort*)address = 0;
-            Assert.False(Module1.crt((i3qos.IpAddress*)address));
+            Assert.False(Module1.IsUnspecified((i3qos.IpAddress*)address));
 
             address[19] = 1;
             *(ushort*)address = 23;
-            Assert.False(Module1.crt((i3qos.IpAddress*)address));
+            Assert.False(Module1.IsUnspecified((i3qos.IpAddress*)address));
             address[4] = 127;
             *(ushort*)address = 2;
-            Assert.False(Module1.crt((i3qos.IpAddress*)address));
+            Assert.False(Module1.IsUnspecified((i3qos.IpAddress*)address));
         }
 
         [Fact]

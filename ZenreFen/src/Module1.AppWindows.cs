@@ -33,7 +33,7 @@ internal partial class Module1
             // The DataContext is set only on a new instance, so an open window keeps the context
             // it was given when it was created.
             SetAdvancedPreferencesWindow(windowRoot, new AdvancedPreferencesWindow());
-            ((System.Windows.FrameworkElement)AccessAdvancedPreferencesWindow(windowRoot)).DataContext = GetPreferences((ex*)((long)app + 40L));
+            ((System.Windows.FrameworkElement)AccessAdvancedPreferencesWindow(windowRoot)).DataContext = GetPreferences((ex*)((byte*)app + 40));
         }
 
         ((System.Windows.Window)AccessAdvancedPreferencesWindow(windowRoot)).Show();
@@ -47,7 +47,7 @@ internal partial class Module1
     internal static unsafe void SetCount(PCDirectoryApp* app, int count)
     {
         *((int*)((long)app + 108L)) = count;
-        UpdateCount((CMainFrame*)((long)app + 124L), count);
+        UpdateCount((CMainFrame*)((byte*)app + 124), count);
     }
 
     /// <summary>
@@ -161,12 +161,12 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The frame at offset 124 and the flag are passed to cnf. The flag arrives from native code as
+    /// The frame at offset 124 and the flag are passed to ShowFrame. The flag arrives from native code as
     /// a single byte.
     /// </summary>
     internal static unsafe void ShowMainFrame(PCDirectoryApp* app, [MarshalAs(UnmanagedType.U1)] bool show)
     {
-        cnf((CMainFrame*)((long)app + 124L), show);
+        ShowFrame((CMainFrame*)((byte*)app + 124), show);
     }
 
     /// <summary>
@@ -177,7 +177,7 @@ internal partial class Module1
     {
         if (g_pcDirectoryApp != null)
         {
-            cyt(g_pcDirectoryApp, deviceID, translatedData, buttonInData);
+            SendHeadsetInput(g_pcDirectoryApp, deviceID, translatedData, buttonInData);
         }
     }
 
@@ -188,7 +188,7 @@ internal partial class Module1
     {
         if (g_pcDirectoryApp != null)
         {
-            cyz(g_pcDirectoryApp, deviceId);
+            SendHeadsetDevice(g_pcDirectoryApp, deviceId);
         }
     }
 
@@ -197,7 +197,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void DestroyEntry(std.pc* entry)
     {
-        ReleaseStringData((WTL.CString*)((long)entry + 4L));
+        ReleaseStringData((WTL.CString*)((byte*)entry + 4));
     }
 
     /// <summary>
@@ -914,14 +914,14 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Both the pointer and the count at offset 4 are zeroed before dcm runs, so dcm is passed a
+    /// Both the pointer and the count at offset 4 are zeroed before CreateTreeHeadNode runs, so CreateTreeHeadNode is passed a
     /// container with a null pointer and a zero count. Its result then overwrites the pointer slot.
     /// </summary>
     internal static unsafe std.py* InitializeContainer(std.py* container, std.pz* _Parg)
     {
         *((void**)((void*)container)) = null;
         *((uint*)((long)container + 4L)) = 0U;
-        *((void**)((void*)container)) = dcm(container);
+        *((void**)((void*)container)) = CreateTreeHeadNode(container);
         return container;
     }
 }

@@ -18,14 +18,14 @@ internal partial class Module1
             case 80: // STRUNCATE
                 return;
             case 12: // ENOMEM
-                bpd(HResultOutOfMemory);
+                AtlThrow(HResultOutOfMemory);
                 break;
             case 22: // EINVAL
             case 34: // ERANGE
-                bpd(HResultInvalidArgument);
+                AtlThrow(HResultInvalidArgument);
                 break;
             default:
-                bpd(HResultFail);
+                AtlThrow(HResultFail);
                 break;
         }
     }
@@ -50,13 +50,13 @@ internal partial class Module1
             // the slot, and 12 bytes (entries 2..4) move onto entries 1..3.
             uint keyBytes = (uint)((size - index) * 4);
             byte* keySlot = (byte*)fields[0] + index * 4;
-            ThrowOnMemmoveError(cdc(keySlot, keyBytes, keySlot + 4, keyBytes - 4u));
+            ThrowOnMemmoveError(memmove_s(keySlot, keyBytes, keySlot + 4, keyBytes - 4u));
 
             // fields[2] still equals size here, so the value array shifts by exactly the same
             // amount as the key array.
             uint valueBytes = (uint)((fields[2] - index) * 4);
             byte* valueSlot = (byte*)fields[1] + index * 4;
-            ThrowOnMemmoveError(cdc(valueSlot, valueBytes, valueSlot + 4, valueBytes - 4u));
+            ThrowOnMemmoveError(memmove_s(valueSlot, valueBytes, valueSlot + 4, valueBytes - 4u));
         }
 
         uint* keys = (uint*)_recalloc((void*)fields[0], (uint)(fields[2] - 1), 4u);
@@ -133,7 +133,7 @@ internal partial class Module1
         {
             free(*buffer);
         }
-        cdf();
+        AtlThrowLastWin32();
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -145,10 +145,10 @@ internal partial class Module1
         if (pv != null && ((uint)pv & 0xFFFF0000u) == 0u)
         {
             uint id = (ushort)(uint)pv;
-            HINSTANCE__* instance = cdi(id, 0);
+            HINSTANCE__* instance = AtlFindStringResourceInstance(id, 0);
             if (instance != null)
             {
-                ckh(str, instance, id);
+                LoadString(str, instance, id);
             }
             // True is returned for any such ID, even when no instance is found; a null pv returns
             // false.
@@ -170,11 +170,11 @@ internal partial class Module1
             length = dataLength;
         }
 
-        // A buffer shared by more than one reference goes to ckg instead of being grown in place,
+        // A buffer shared by more than one reference goes to Fork instead of being grown in place,
         // so the other holders never see this write.
         if (header[3] > 1)
         {
-            ckg(str, length);
+            Fork(str, length);
             return;
         }
 
@@ -197,7 +197,7 @@ internal partial class Module1
             {
                 newLength = length;
             }
-            ckf(str, newLength);
+            Reallocate(str, newLength);
         }
     }
 
@@ -206,7 +206,7 @@ internal partial class Module1
         byte* memory = (byte*)malloc(byteCount);
         if (memory == null)
         {
-            bpd(HResultOutOfMemory);
+            AtlThrow(HResultOutOfMemory);
         }
         *(byte**)ptr = memory;
     }
@@ -216,7 +216,7 @@ internal partial class Module1
         char* memory = (char*)malloc(byteCount);
         if (memory == null)
         {
-            bpd(HResultOutOfMemory);
+            AtlThrow(HResultOutOfMemory);
         }
         *(char**)ptr = memory;
     }
@@ -226,14 +226,14 @@ internal partial class Module1
         char* memory = (char*)malloc(byteCount);
         if (memory == null)
         {
-            bpd(HResultOutOfMemory);
+            AtlThrow(HResultOutOfMemory);
         }
         *(char**)ptr = memory;
     }
 
     internal static void ThrowOutOfMemory()
     {
-        bpd(HResultOutOfMemory);
+        AtlThrow(HResultOutOfMemory);
     }
 
     internal static unsafe ATL.hc* InitCritSecLock(ATL.hc* lockObject, ATL.CComCriticalSection* section, [MarshalAs(UnmanagedType.U1)] bool initialLock)
@@ -279,7 +279,7 @@ internal partial class Module1
         }
         else
         {
-            bpd(HResultArithmeticOverflow);
+            AtlThrow(HResultArithmeticOverflow);
         }
         return result;
     }
@@ -300,15 +300,15 @@ internal partial class Module1
     {
         if (buffer == null)
         {
-            bpd(HResultInvalidArgument);
+            AtlThrow(HResultInvalidArgument);
         }
         if (length < 0)
         {
-            bpd(HResultInvalidArgument);
+            AtlThrow(HResultInvalidArgument);
         }
         if (fixedBuffer == null)
         {
-            bpd(HResultInvalidArgument);
+            AtlThrow(HResultInvalidArgument);
         }
 
         sbyte* current = *buffer;
@@ -324,7 +324,7 @@ internal partial class Module1
                 sbyte* resized = (sbyte*)_recalloc(current, (uint)length, 1u);
                 if (resized == null)
                 {
-                    bpd(HResultOutOfMemory);
+                    AtlThrow(HResultOutOfMemory);
                 }
                 *buffer = resized;
             }
@@ -346,7 +346,7 @@ internal partial class Module1
         // This also catches a failed calloc on the inline-to-heap path.
         if (*buffer == null)
         {
-            bpd(HResultOutOfMemory);
+            AtlThrow(HResultOutOfMemory);
         }
     }
 
@@ -377,7 +377,7 @@ internal partial class Module1
 
     internal static unsafe void ConstructVectorRange(std.ld* vector, cl* first, cl* last, std.forward_iterator_tag tag)
     {
-        if (ckv(vector, (uint)(last - first)))
+        if (BuyVector(vector, (uint)(last - first)))
         {
             cl** fields = (cl**)vector;
             // The returned pointer is one past the last constructed element and becomes the
@@ -397,7 +397,7 @@ internal partial class Module1
             {
                 if (target != null)
                 {
-                    bym(target, source);
+                    CopyCefString(target, source);
                 }
                 done = true;
             }
@@ -415,7 +415,7 @@ internal partial class Module1
     internal static int GetScalePercent()
     {
         int percent = 100;
-        if (!cle() || !cld())
+        if (!IsWindowsVistaOrGreater() || !IsWindows7OrGreater())
         {
             percent = 80;
         }
@@ -563,7 +563,7 @@ internal partial class Module1
             ushort* mapEntry = (ushort*)map;
             if ((mapEntry[1] & 1) != 0) // menu popup element
             {
-                cmt(mapEntry[0], data, wParam);
+                UIUpdateMenuBarElement(mapEntry[0], data, wParam);
                 ushort* dataEntry = (ushort*)data;
                 if ((dataEntry[0] & 2048) != 0) // radio state
                 {
@@ -612,7 +612,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyUpdateUI(WTL.ng* updateUI)
     {
-        cmq((WTL.CUpdateUIBase*)updateUI);
+        DestroyUpdateUI((WTL.CUpdateUIBase*)updateUI);
     }
 
     internal static unsafe void FreeWindowThunk(ATL.me* window)
@@ -639,11 +639,11 @@ internal partial class Module1
     {
         if (count == 0)
         {
-            cod(frame);
+            ClearBadge(frame);
         }
         else
         {
-            cnz(frame, count);
+            SetBadge(frame, count);
         }
     }
 
@@ -669,9 +669,9 @@ internal partial class Module1
         HWND__* hwnd = *(HWND__**)((byte*)frame + 4);
         // Session notifications are unregistered while the window handle is still valid.
         WTSUnRegisterSessionNotification(hwnd);
-        bxo((cn*)((byte*)frame + 108), 0);
+        AssignRefPtr((cn*)((byte*)frame + 108), 0);
         win_sparkle_cleanup();
-        coh(frame);
+        DestroyBadge(frame);
         // Timers 101, 103, 104 and 106 are all stopped here.
         KillTimer(hwnd, 103u);
         KillTimer(hwnd, 101u);
@@ -821,11 +821,11 @@ internal partial class Module1
     {
         mm* proxyRoot = (mm*)((byte*)map + 4);
         // The proxy is created on first request and the same one is returned afterwards.
-        if (cpy(proxyRoot) == null)
+        if (GetDelegateProxy(proxyRoot) == null)
         {
-            cpz(proxyRoot, new CMainFrame.delegate_proxy_type(nativeTarget));
+            SetDelegateProxy(proxyRoot, new CMainFrame.delegate_proxy_type(nativeTarget));
         }
-        return cpy(proxyRoot);
+        return GetDelegateProxy(proxyRoot);
     }
 
     internal static unsafe void OnFinalMessage(ATL.me* window, HWND__* hwnd)
@@ -864,10 +864,10 @@ internal partial class Module1
 
     internal static unsafe void DestroyConversionBuffer(ATL.mk* converter)
     {
-        // Only a buffer other than the inline one at offset 4 is passed to cqj.
+        // Only a buffer other than the inline one at offset 4 is passed to FreeHeap.
         if (*(byte**)converter != (byte*)converter + 4)
         {
-            cqj(converter);
+            FreeHeap(converter);
         }
     }
 }

@@ -7,17 +7,17 @@ using System.Security;
 internal partial class Module1
 {
     [SecuritySafeCritical]
-    internal static unsafe CMainFrame.delegate_proxy_type cpx(mm* self)
+    internal static unsafe CMainFrame.delegate_proxy_type AccessDelegateProxy(mm* self)
     {
         // The slot holds a GCHandle as a 32-bit int, so this layout assumes 32-bit pointers. The
-        // slot must not be 0, which cqa leaves behind.
+        // slot must not be 0, which FreeDelegateProxyRoot leaves behind.
         IntPtr value = (IntPtr)(*(int*)self);
         GCHandle handle = (GCHandle)value;
         return (CMainFrame.delegate_proxy_type)handle.Target;
     }
 
     [SecuritySafeCritical]
-    internal static unsafe CMainFrame.delegate_proxy_type cpy(mm* self)
+    internal static unsafe CMainFrame.delegate_proxy_type GetDelegateProxy(mm* self)
     {
         IntPtr value = (IntPtr)(*(int*)self);
         GCHandle handle = (GCHandle)value;
@@ -26,7 +26,7 @@ internal partial class Module1
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static unsafe mm* cpz(mm* self, CMainFrame.delegate_proxy_type t)
+    internal static unsafe mm* SetDelegateProxy(mm* self, CMainFrame.delegate_proxy_type t)
     {
         IntPtr value = (IntPtr)(*(int*)self);
         GCHandle handle = (GCHandle)value;
@@ -36,21 +36,21 @@ internal partial class Module1
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static unsafe void cqa(mm* self)
+    internal static unsafe void FreeDelegateProxyRoot(mm* self)
     {
         IntPtr value = (IntPtr)(*(int*)self);
         GCHandle handle = (GCHandle)value;
-        // The handle is freed once and the slot zeroed. After this, cpx, cpy and cpz must not be
-        // called on the slot until cqb runs again.
+        // The handle is freed once and the slot zeroed. After this, AccessDelegateProxy, GetDelegateProxy and SetDelegateProxy must not be
+        // called on the slot until InitDelegateProxyRoot runs again.
         handle.Free();
         *(int*)self = 0;
     }
 
     [DebuggerStepThrough]
     [SecuritySafeCritical]
-    internal static unsafe mm* cqb(mm* self)
+    internal static unsafe mm* InitDelegateProxyRoot(mm* self)
     {
-        // The handle starts with a null target. cpz sets the target later, and cpx or cpy read it
+        // The handle starts with a null target. SetDelegateProxy sets the target later, and AccessDelegateProxy or GetDelegateProxy read it
         // back.
         IntPtr value = (IntPtr)GCHandle.Alloc(null);
         *(int*)self = (int)value.ToPointer();
@@ -61,12 +61,12 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe void cqj(ATL.mk* self)
+    internal static unsafe void FreeHeap(ATL.mk* self)
     {
         free((void*)(*(int*)self));
     }
 
-    internal static unsafe void cqq(ATL.mk* self, uint nBytes)
+    internal static unsafe void AllocateHeap(ATL.mk* self, uint nBytes)
     {
         // Any pointer already in the slot is overwritten without being freed, so the slot must be
         // empty or already released.
@@ -74,9 +74,9 @@ internal partial class Module1
         bool flag = ptr == null;
         if (flag)
         {
-            // On allocation failure, bpd gets this error code before the slot is written. The slot
-            // then receives null if bpd returns.
-            bpd(-2147024882);
+            // On allocation failure, AtlThrow gets this error code before the slot is written. The slot
+            // then receives null if AtlThrow returns.
+            AtlThrow(-2147024882);
         }
         *(int*)self = (int)ptr;
     }
@@ -85,12 +85,12 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe void cqw(ATL.md* self)
+    internal static unsafe void DestroyArray(ATL.md* self)
     {
-        cqy(self);
+        ClearArray(self);
     }
 
-    internal static unsafe void cqy(ATL.md* self)
+    internal static unsafe void ClearArray(ATL.md* self)
     {
         // The buffer is freed only when the pointer is non-zero. Both counters are zeroed either
         // way, so a second call only re-zeroes them.
@@ -105,7 +105,7 @@ internal partial class Module1
         *(int*)((ulong)((long)self) + (ulong)8L) = 0;
     }
 
-    internal static unsafe void cra(std.ni* self, std.nf _Where, std.nh* _First, std.nh* _Last, std.forward_iterator_tag category)
+    internal static unsafe void InsertListRange(std.ni* self, std.nf _Where, std.nh* _First, std.nh* _Last, std.forward_iterator_tag category)
     {
         bool flag = (long)_First != (long)_Last;
         if (flag)
@@ -114,14 +114,14 @@ internal partial class Module1
             // empty range does nothing.
             do
             {
-                crc(self, _Where, _First);
+                InsertListValue(self, _Where, _First);
                 _First = (std.nh*)((ulong)((long)_First) + (ulong)8L);
             }
             while ((long)_First != (long)_Last);
         }
     }
 
-    internal static unsafe std.np* crb(std.nq* self, std.np* _Next, std.np* _Prev)
+    internal static unsafe std.np* CreateListNode(std.nq* self, std.np* _Next, std.np* _Prev)
     {
         std.np* ptr = (std.np*)Allocate(1u, 16u, true);
         bool flag = _Next == null;
@@ -144,14 +144,14 @@ internal partial class Module1
         return ptr;
     }
 
-    internal static unsafe void crh(CWindowSettings* self, ATL.CWindow* Wnd)
+    internal static unsafe void GetWindowSettings(CWindowSettings* self, ATL.CWindow* Wnd)
     {
         // self is read and written as a WINDOWPLACEMENT, so its first bytes must follow that
         // layout.
         GetWindowPlacement(*(int*)Wnd, (tagWINDOWPLACEMENT*)self);
     }
 
-    internal static unsafe void cri(CWindowSettings* self, ATL.CWindow* Wnd, int nCmdShow)
+    internal static unsafe void ApplyWindowSettings(CWindowSettings* self, ATL.CWindow* Wnd, int nCmdShow)
     {
         SetWindowPlacement(*(int*)Wnd, (tagWINDOWPLACEMENT*)self);
         // For any show command other than 1, that command is applied after the saved placement.
@@ -173,23 +173,23 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void crj(CefRenderProcessHandler* self, eb* extra_info)
+    internal static unsafe void OnRenderThreadCreated(CefRenderProcessHandler* self, eb* extra_info)
     {
-        bxx(extra_info);
+        ReleaseRefPtr(extra_info);
     }
 
-    internal static unsafe void crk(CefRenderProcessHandler* self)
+    internal static unsafe void OnWebKitInitialized(CefRenderProcessHandler* self)
     {
     }
 
-    internal static unsafe void crl(CefRenderProcessHandler* self, cn* browser)
+    internal static unsafe void OnBrowserCreated(CefRenderProcessHandler* self, cn* browser)
     {
-        bxq(browser);
+        ReleaseRefPtr(browser);
     }
 
-    internal static unsafe void crm(CefRenderProcessHandler* self, cn* browser)
+    internal static unsafe void OnBrowserDestroyed(CefRenderProcessHandler* self, cn* browser)
     {
-        bxq(browser);
+        ReleaseRefPtr(browser);
     }
 
     internal static unsafe byte IN6_IS_ADDR_UNSPECIFIED(in6_addr* self)
@@ -209,7 +209,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool crt(i3qos.IpAddress* self)
+    internal static unsafe bool IsUnspecified(i3qos.IpAddress* self)
     {
         // Family 2 is tested as a 32-bit address at offset 4, and family 23 as the 16-byte address
         // at the same offset. Any other family is never reported as unspecified.
@@ -248,7 +248,7 @@ internal partial class Module1
     /// Only these seven 16-bit fields are cleared. Every other byte of the filter keeps whatever it
     /// held.
     /// </summary>
-    internal static unsafe i3qos.QosDriver.QosFlowFilter* cru(i3qos.QosDriver.QosFlowFilter* self)
+    internal static unsafe i3qos.QosDriver.QosFlowFilter* ConstructQosFlowFilter(i3qos.QosDriver.QosFlowFilter* self)
     {
         *(short*)self = 0;
         *(short*)((ulong)((long)self) + (ulong)4L) = 0;
@@ -260,7 +260,7 @@ internal partial class Module1
         return self;
     }
 
-    internal static unsafe i3qos.QosDriver* crv(i3qos.QosDriver* self)
+    internal static unsafe i3qos.QosDriver* ConstructQosDriver(i3qos.QosDriver* self)
     {
         *(sbyte*)self = 0;
         *(int*)((ulong)((long)self) + (ulong)4L) = 0;
@@ -272,7 +272,7 @@ internal partial class Module1
         return self;
     }
 
-    internal static unsafe void crw(i3qos.QosDriver* self)
+    internal static unsafe void DestroyQosDriver(i3qos.QosDriver* self)
     {
         // Cleanup runs only while the flag at offset 0 is set. The handle is closed once and reset
         // to -1, so a second call closes nothing.
@@ -290,37 +290,37 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void csb(RenderProcessHandler* self)
+    internal static unsafe void AddRef(RenderProcessHandler* self)
     {
-        // self points 92 bytes into the object that dfu receives. That offset must match the
+        // self points 92 bytes into the object that AtomicAdd receives. That offset must match the
         // object layout.
-        dfu((int*)((ulong)((long)self) - (ulong)92L), 1);
+        AtomicAdd((int*)((byte*)self - 92), 1);
     }
 
-    internal static unsafe void csi(CefRenderProcessHandler* self)
+    internal static unsafe void DestroyHandler(CefRenderProcessHandler* self)
     {
     }
 
-    internal static unsafe void csj(CefV8Handler* self)
+    internal static unsafe void DestroyHandler(CefV8Handler* self)
     {
     }
 
-    internal static unsafe CefMessageRouterRendererSide* csx(ol* self)
+    internal static unsafe CefMessageRouterRendererSide* GetMessageRouter(ol* self)
     {
         return (CefMessageRouterRendererSide*)(*(int*)self);
     }
 
-    internal static unsafe void csy(ol* self)
+    internal static unsafe void ReleaseMessageRouter(ol* self)
     {
         uint num = (uint)(*(int*)self);
         bool flag = num != 0u;
         if (flag)
         {
-            cts(num + 4u);
+            ReleaseRefCounted(num + 4u);
         }
     }
 
-    internal static unsafe void ctc(std.oe* self, od* _Val)
+    internal static unsafe void PushBackMoved(std.oe* self, od* _Val)
     {
         int last = *(int*)((ulong)((long)self) + (ulong)4L);
         od* end = (od*)last;
@@ -331,18 +331,18 @@ internal partial class Module1
         if (flag)
         {
             od* first = (od*)(*(int*)self);
-            // The index is taken before any growth because ctu may move the storage, which would
+            // The index is taken before any growth because ReserveVector may move the storage, which would
             // leave _Val pointing into the released block. Elements are 4 bytes, so a byte offset
             // of 12 from the first element gives index 3.
             long index = ((long)_Val - (long)first) >> 2;
             bool flag2 = last == *(int*)((ulong)((long)self) + (ulong)8L);
             if (flag2)
             {
-                ctu(self, 1u);
+                ReserveVector(self, 1u);
             }
             od* dest = (od*)(*(int*)((ulong)((long)self) + (ulong)4L));
             // The source is rebuilt from the index against the current first pointer, which may
-            // have changed during ctu.
+            // have changed during ReserveVector.
             od* source = (od*)(index * 4L + (long)(*(int*)self));
             od* placement = dest;
             bool constructed = false;
@@ -351,7 +351,7 @@ internal partial class Module1
                 bool flag3 = dest == null;
                 if (!flag3)
                 {
-                    cti(dest, source);
+                    CopyRefPtr(dest, source);
                 }
                 constructed = true;
             }
@@ -369,35 +369,35 @@ internal partial class Module1
             bool flag4 = last == *(int*)((ulong)((long)self) + (ulong)8L);
             if (flag4)
             {
-                ctu(self, 1u);
+                ReserveVector(self, 1u);
             }
-            cud((std.os*)self, *(int*)((ulong)((long)self) + (ulong)4L), _Val);
+            MoveConstructRefPtr((std.os*)self, *(int*)((byte*)self + 4), _Val);
             *(int*)((ulong)((long)self) + (ulong)4L) = *(int*)((ulong)((long)self) + (ulong)4L) + 4;
         }
     }
 
-    internal static unsafe void ctd(std.oe* self)
+    internal static unsafe void DestroyVector(std.oe* self)
     {
-        ctt(self);
+        TidyVector(self);
     }
 
-    internal static unsafe void djo(std.oe* self, od* _Val)
+    internal static unsafe void PushBack(std.oe* self, od* _Val)
     {
         int last = *(int*)((ulong)((long)self) + (ulong)4L);
         od* end = (od*)last;
         // This is true only when _Val lies inside this vector's own elements. The other branch
-        // hands _Val to cue unchanged, after any growth.
+        // hands _Val to ConstructRefPtr unchanged, after any growth.
         bool flag = (ulong)(long)_Val < (ulong)(long)end && !((uint)(*(int*)self) > (ulong)(long)_Val);
         if (flag)
         {
             od* first = (od*)(*(int*)self);
-            // As in ctc, the index is taken before ctu can move the storage, and it is computed as
+            // As in PushBackMoved, the index is taken before ReserveVector can move the storage, and it is computed as
             // the byte offset divided by 4.
             long index = ((long)_Val - (long)first) >> 2;
             bool flag2 = last == *(int*)((ulong)((long)self) + (ulong)8L);
             if (flag2)
             {
-                ctu(self, 1u);
+                ReserveVector(self, 1u);
             }
             od* source = (od*)(index * 4L + (long)(*(int*)self));
             od* dest = (od*)(*(int*)((ulong)((long)self) + (ulong)4L));
@@ -408,7 +408,7 @@ internal partial class Module1
                 bool flag3 = dest == null;
                 if (!flag3)
                 {
-                    cti(dest, source);
+                    CopyRefPtr(dest, source);
                 }
                 constructed = true;
             }
@@ -426,29 +426,29 @@ internal partial class Module1
             bool flag4 = last == *(int*)((ulong)((long)self) + (ulong)8L);
             if (flag4)
             {
-                ctu(self, 1u);
+                ReserveVector(self, 1u);
             }
-            cue((std.os*)self, *(int*)((ulong)((long)self) + (ulong)4L), _Val);
+            ConstructRefPtr((std.os*)self, *(int*)((byte*)self + 4), _Val);
             *(int*)((ulong)((long)self) + (ulong)4L) = *(int*)((ulong)((long)self) + (ulong)4L) + 4;
         }
     }
 
-    internal static unsafe CefV8Value* ctg(od* self)
+    internal static unsafe CefV8Value* GetV8Value(od* self)
     {
         return (CefV8Value*)(*(int*)self);
     }
 
-    internal static unsafe CefV8Context* ctl(fu* self)
+    internal static unsafe CefV8Context* GetV8Context(fu* self)
     {
         return (CefV8Context*)(*(int*)self);
     }
 
-    internal static unsafe void cto(std.oq* self)
+    internal static unsafe void FreeMapHead(std.oq* self)
     {
         Deallocate((void*)*(int*)self, 1u, 40u);
     }
 
-    internal static unsafe void ctt(std.oe* self)
+    internal static unsafe void TidyVector(std.oe* self)
     {
         uint first = (uint)(*(int*)self);
         bool flag = first != 0u;
@@ -461,7 +461,7 @@ internal partial class Module1
             {
                 do
                 {
-                    cth(current);
+                    ReleaseRefPtr(current);
                     current = (od*)((ulong)((long)current) + (ulong)4L);
                 }
                 while (current != end);
@@ -469,24 +469,24 @@ internal partial class Module1
             first = (uint)(*(int*)self);
             // The block is released with its capacity, not its size, counted in 4-byte units. For
             // example, first 0x1000 and capacity end 0x1020 give 8.
-            Deallocate((void*)first, (uint)((int)((uint)(*(int*)((ulong)((long)self) + (ulong)8L)) - first) >> 2), 4u);
+            Deallocate((void*)first, (uint)((int)((uint)(*(int*)((byte*)self + 8)) - first) >> 2), 4u);
             *(int*)self = 0;
             *(int*)((ulong)((long)self) + (ulong)4L) = 0;
             *(int*)((ulong)((long)self) + (ulong)8L) = 0;
         }
     }
 
-    internal static unsafe void ctw(std.oq* self, std.oo* _Pnode)
+    internal static unsafe void FreeMapNode(std.oq* self, std.oo* _Pnode)
     {
         Deallocate((void*)_Pnode, 1u, 40u);
     }
 
-    internal static unsafe void ctx(std.oe* self, uint _Count)
+    internal static unsafe void ReallocateVector(std.oe* self, uint _Count)
     {
         // _Count must be at least the current element count, because every element between first
         // and end is copied into the new block.
         od* ptr = (od*)Allocate(_Count, 4u, true);
-        cuf((od*)(*(int*)self), (od*)(*(int*)((ulong)((long)self) + (ulong)4L)), ptr, (std.op*)self);
+        UninitializedCopy((od*)(*(int*)self), (od*)(*(int*)((byte*)self + 4)), ptr, (std.op*)self);
         int num = *(int*)((ulong)((long)self) + (ulong)4L);
         int num2 = *(int*)self;
         // The element count is read before the old block is released. It sets the new end, for
@@ -502,23 +502,23 @@ internal partial class Module1
             {
                 do
                 {
-                    cth(current);
+                    ReleaseRefPtr(current);
                     current = (od*)((ulong)((long)current) + (ulong)4L);
                 }
                 while (current != end);
             }
             num2 = *(int*)self;
-            Deallocate((void*)num2, (uint)(*(int*)((ulong)((long)self) + (ulong)8L) - num2 >> 2), 4u);
+            Deallocate((void*)num2, (uint)(*(int*)((byte*)self + 8) - num2 >> 2), 4u);
         }
         *(int*)((ulong)((long)self) + (ulong)8L) = (int)((int)_Count * 4 + (long)ptr);
         *(int*)((ulong)((long)self) + (ulong)4L) = (int)((int)num3 * 4 + (long)ptr);
         *(int*)self = (int)ptr;
     }
 
-    internal static unsafe std.oo* ctz(std.oq* self)
+    internal static unsafe std.oo* CreateMapHeadNode(std.oq* self)
     {
         // This builds a 40-byte node whose three links all refer to the node itself. The flag
-        // bytes at 12 and 13 are set to 1, which cui never does for its nodes.
+        // bytes at 12 and 13 are set to 1, which AllocateMapNode never does for its nodes.
         std.oo* ptr = (std.oo*)Allocate(1u, 40u, true);
         bool flag = ptr != null;
         if (flag)
@@ -542,20 +542,20 @@ internal partial class Module1
         return ptr;
     }
 
-    internal static unsafe od* cuf(od* _First, od* _Last, od* _Dest, std.op* _Al)
+    internal static unsafe od* UninitializedCopy(od* _First, od* _Last, od* _Dest, std.op* _Al)
     {
         od* ptr = _Dest;
         od* ptr2 = _First;
 		while (ptr2 != _Last)
 		{
-			cue((std.os*)_Al, ptr, ptr2);
+			ConstructRefPtr((std.os*)_Al, ptr, ptr2);
 			ptr = (od*)((ulong)((long)ptr) + (ulong)4L);
 			ptr2 = (od*)((ulong)((long)ptr2) + (ulong)4L);
 		}
 		return ptr;
     }
 
-    internal static unsafe std.oo* cui(std.oq* self)
+    internal static unsafe std.oo* AllocateMapNode(std.oq* self)
     {
         // This builds a 40-byte node whose three links all refer to the node stored at offset 0 of
         // self. The flag bytes are left as allocated.
@@ -580,25 +580,25 @@ internal partial class Module1
         return ptr;
     }
 
-    internal static unsafe void cur(CefBrowserProcessHandler* self)
+    internal static unsafe void OnContextInitialized(CefBrowserProcessHandler* self)
     {
     }
 
-    internal static unsafe void cus(CefBrowserProcessHandler* self, eu* command_line)
+    internal static unsafe void OnBeforeChildProcessLaunch(CefBrowserProcessHandler* self, eu* command_line)
     {
-        cis(command_line);
+        ReleaseRefPtr(command_line);
     }
 
-    internal static unsafe void cut(CefBrowserProcessHandler* self, eb* extra_info)
+    internal static unsafe void OnRenderProcessThreadCreated(CefBrowserProcessHandler* self, eb* extra_info)
     {
-        bxx(extra_info);
+        ReleaseRefPtr(extra_info);
     }
 
-    internal static unsafe void cuv(CefBrowserProcessHandler* self, long delay_ms)
+    internal static unsafe void OnScheduleMessagePumpWork(CefBrowserProcessHandler* self, long delay_ms)
     {
     }
 
-    internal static unsafe int cux(WTL.CWindowCreateCriticalSectionLock* self)
+    internal static unsafe int LockWindowCreate(WTL.CWindowCreateCriticalSectionLock* self)
     {
         EnterCriticalSection(*(int*)self);
         *(sbyte*)((ulong)((long)self) + (ulong)4L) = 1;
@@ -677,10 +677,10 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe void cvs(WTL.CWindowCreateCriticalSectionLock* self)
+    internal static unsafe void UnlockWindowCreate(WTL.CWindowCreateCriticalSectionLock* self)
     {
         WTL.CWindowCreateCriticalSectionLock* ptr = (WTL.CWindowCreateCriticalSectionLock*)((ulong)((long)self) + (ulong)4L);
-        // The lock is left only if cux entered it, and the byte is cleared, so a second release
+        // The lock is left only if LockWindowCreate entered it, and the byte is cleared, so a second release
         // does nothing.
         bool flag = *(byte*)ptr != 0;
         if (flag)
@@ -690,7 +690,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void cvv(WifiDetector* self)
+    internal static unsafe void UnloadWlanApi(WifiDetector* self)
     {
         uint num = (uint)(*(int*)self);
         bool flag = num != 0u;
@@ -708,7 +708,7 @@ internal partial class Module1
         *(int*)((ulong)((long)self) + (ulong)20L) = 0;
     }
 
-    internal static unsafe WifiDetector* cvx(WifiDetector* self)
+    internal static unsafe WifiDetector* ConstructWifiDetector(WifiDetector* self)
     {
         *(int*)self = 0;
         *(int*)((ulong)((long)self) + (ulong)4L) = 0;
@@ -716,41 +716,41 @@ internal partial class Module1
         *(int*)((ulong)((long)self) + (ulong)12L) = 0;
         *(int*)((ulong)((long)self) + (ulong)16L) = 0;
         *(int*)((ulong)((long)self) + (ulong)20L) = 0;
-        cvw(self);
+        LoadWlanApi(self);
         return self;
     }
 
-    internal static unsafe void cvy(WifiDetector* self)
+    internal static unsafe void DestroyWifiDetector(WifiDetector* self)
     {
-        cvv(self);
+        UnloadWlanApi(self);
     }
 
-    internal static unsafe void cwd(PCDirectoryApp* self)
+    internal static unsafe void AddRef(PCDirectoryApp* self)
     {
-        // self points 8 bytes into the object that dfu receives. That offset must match the object
+        // self points 8 bytes into the object that AtomicAdd receives. That offset must match the object
         // layout.
-        dfu((int*)((ulong)((long)self) - (ulong)8L), 1);
+        AtomicAdd((int*)((byte*)self - 8), 1);
     }
 
-    internal static List<IxraVan.ShareableWindow> cwk()
+    internal static List<IxraVan.ShareableWindow> ListShareableWindows()
     {
-        // The list from cwn is extended in place with the cwm results and returned, so its entries
+        // The list from ListShareableScreens is extended in place with the ListShareableTopLevelWindows results and returned, so its entries
         // come first.
-        List<IxraVan.ShareableWindow> windows = cwn();
-        List<IxraVan.ShareableWindow> collection = cwm();
+        List<IxraVan.ShareableWindow> windows = ListShareableScreens();
+        List<IxraVan.ShareableWindow> collection = ListShareableTopLevelWindows();
         windows.AddRange(collection);
         return windows;
     }
 
-    internal static unsafe void cwq(CefBrowserProcessHandler* self)
+    internal static unsafe void DestroyHandler(CefBrowserProcessHandler* self)
     {
     }
 
-    internal static unsafe void cwy(PCDirectoryApp* self, object sender, EventArgs e)
+    internal static unsafe void OnIncomingCallClicked(PCDirectoryApp* self, object sender, EventArgs e)
     {
     }
 
-    internal static unsafe void cxb(PCDirectoryApp* self, [MarshalAs(UnmanagedType.U1)] bool show)
+    internal static unsafe void ShowWaitingForConnection(PCDirectoryApp* self, [MarshalAs(UnmanagedType.U1)] bool show)
     {
         ps* waitingWindow = (ps*)((ulong)((long)self) + (ulong)20L);
         bool flag = show;
@@ -786,56 +786,56 @@ internal partial class Module1
         bool flag = afterTime == 0.0;
         if (flag)
         {
-            buh(GetBrowserProcessHandler((lz*)((ulong)((long)self) + (ulong)120L)));
+            buh(GetBrowserProcessHandler((lz*)((byte*)self + 120)));
         }
         else
         {
-            StartTimerAfter((CMainFrame*)((ulong)((long)self) + (ulong)124L), afterTime);
+            StartTimerAfter((CMainFrame*)((byte*)self + 124), afterTime);
         }
     }
 
-    internal static unsafe void cxd(PCDirectoryApp* self)
+    internal static unsafe void ActivateMainFrame(PCDirectoryApp* self)
     {
-        RestoreAndActivate((CMainFrame*)((ulong)((long)self) + (ulong)124L));
+        RestoreAndActivate((CMainFrame*)((byte*)self + 124));
     }
 
     internal static unsafe void cxe(PCDirectoryApp* self, WTL.CString* tag)
     {
-        btq(GetBrowserProcessHandler((lz*)((ulong)((long)self) + (ulong)120L)), tag);
+        btq(GetBrowserProcessHandler((lz*)((byte*)self + 120)), tag);
     }
 
-    internal static unsafe void cxf(PCDirectoryApp* self)
+    internal static unsafe void OnActivate(PCDirectoryApp* self)
     {
         // Each held window is activated only if present, with the waiting window last.
-        btg(GetBrowserProcessHandler((lz*)((ulong)((long)self) + (ulong)120L)), true);
-        bool flag = !object.ReferenceEquals((object)GetSelectShare((pk*)((ulong)((long)self) + (ulong)56L)), (object)null);
+        SetActive(GetBrowserProcessHandler((lz*)((byte*)self + 120)), true);
+        bool flag = !object.ReferenceEquals((object)GetSelectShare((pk*)((byte*)self + 56)), (object)null);
         if (flag)
         {
-            AccessSelectShare((pk*)((ulong)((long)self) + (ulong)56L)).Activate();
+            AccessSelectShare((pk*)((byte*)self + 56)).Activate();
         }
-        bool flag2 = !object.ReferenceEquals((object)GetGeolocationPermissionWindow((pj*)((ulong)((long)self) + (ulong)60L)), (object)null);
+        bool flag2 = !object.ReferenceEquals((object)GetGeolocationPermissionWindow((pj*)((byte*)self + 60)), (object)null);
         if (flag2)
         {
-            AccessGeolocationPermissionWindow((pj*)((ulong)((long)self) + (ulong)60L)).Activate();
+            AccessGeolocationPermissionWindow((pj*)((byte*)self + 60)).Activate();
         }
-        bool flag3 = !object.ReferenceEquals((object)GetWaitingForConnectionWindow((ps*)((ulong)((long)self) + (ulong)20L)), (object)null);
+        bool flag3 = !object.ReferenceEquals((object)GetWaitingForConnectionWindow((ps*)((byte*)self + 20)), (object)null);
         if (flag3)
         {
-            AccessWaitingForConnectionWindow((ps*)((ulong)((long)self) + (ulong)20L)).Activate();
+            AccessWaitingForConnectionWindow((ps*)((byte*)self + 20)).Activate();
         }
     }
 
-    internal static unsafe void cxi(PCDirectoryApp* self)
+    internal static unsafe void OnDeactivate(PCDirectoryApp* self)
     {
-        btg(GetBrowserProcessHandler((lz*)((ulong)((long)self) + (ulong)120L)), false);
+        SetActive(GetBrowserProcessHandler((lz*)((byte*)self + 120)), false);
     }
 
     internal static unsafe void cxj(PCDirectoryApp* self)
     {
-        bts(GetBrowserProcessHandler((lz*)((ulong)((long)self) + (ulong)120L)));
+        bts(GetBrowserProcessHandler((lz*)((byte*)self + 120)));
     }
 
-    internal static unsafe void cxk(PCDirectoryApp* self, WTL.CString* title)
+    internal static unsafe void SetTitle(PCDirectoryApp* self, WTL.CString* title)
     {
         // The CString's first field is its null-terminated UTF-16 buffer, which is passed as the
         // new title.
@@ -844,7 +844,7 @@ internal partial class Module1
 
     internal static unsafe void cxl(PCDirectoryApp* self)
     {
-        btj(GetBrowserProcessHandler((lz*)((ulong)((long)self) + (ulong)120L)));
+        btj(GetBrowserProcessHandler((lz*)((byte*)self + 120)));
     }
 
     internal static unsafe void cxm(PCDirectoryApp* self, [MarshalAs(UnmanagedType.U1)] bool mode)
@@ -854,22 +854,22 @@ internal partial class Module1
 
     internal static unsafe void cxn(PCDirectoryApp* self)
     {
-        btt(GetBrowserProcessHandler((lz*)((ulong)((long)self) + (ulong)120L)));
+        btt(GetBrowserProcessHandler((lz*)((byte*)self + 120)));
     }
 
-    internal static unsafe void cxo(PCDirectoryApp* self, int command)
+    internal static unsafe void SendCommand(PCDirectoryApp* self, int command)
     {
         // SendMessageW returns only after the window has handled the command, which is passed as
         // the wParam.
         SendMessageW(*(int*)((ulong)((long)self) + (ulong)128L), 273u, (uint)command, 0);
     }
 
-    internal static unsafe void cxp(PCDirectoryApp* self, WTL.CString* uri)
+    internal static unsafe void LoadURI(PCDirectoryApp* self, WTL.CString* uri)
     {
-        bti(GetBrowserProcessHandler((lz*)((ulong)((long)self) + (ulong)120L)), uri);
+        LoadURI(GetBrowserProcessHandler((lz*)((byte*)self + 120)), uri);
     }
 
-    internal static unsafe void cxs(PCDirectoryApp* self, WTL.CString* from, WTL.CString* icon)
+    internal static unsafe void ShowIncomingCall(PCDirectoryApp* self, WTL.CString* from, WTL.CString* icon)
     {
         pr* chatPopup = (pr*)((ulong)((long)self) + (ulong)24L);
         bool flag = !object.ReferenceEquals((object)GetNewChatMessagePopup(chatPopup), (object)null);
@@ -880,8 +880,8 @@ internal partial class Module1
         }
         pq* callPopup = (pq*)((ulong)((long)self) + (ulong)28L);
         // A call popup is created only when none exists and notifications are on. This path plays
-        // no sound, unlike cxu.
-        bool flag2 = object.ReferenceEquals((object)GetIncomingCallPopup(callPopup), (object)null) && GetPreferences((ex*)((ulong)((long)self) + (ulong)40L)).ShowNotifications;
+        // no sound, unlike ShowIncomingVideoCall.
+        bool flag2 = object.ReferenceEquals((object)GetIncomingCallPopup(callPopup), (object)null) && GetPreferences((ex*)((byte*)self + 40)).ShowNotifications;
         if (flag2)
         {
             *(sbyte*)((ulong)((long)self) + (ulong)113L) = 1;
@@ -893,7 +893,7 @@ internal partial class Module1
             chatNotifyViewModel.From = new string(ptr);
             ptr = (char*)(*(int*)icon);
             chatNotifyViewModel.IconPath = new string(ptr);
-            chatNotifyViewModel.AssetURL = GetRootString((pu*)((ulong)((long)self) + (ulong)16L));
+            chatNotifyViewModel.AssetURL = GetRootString((pu*)((byte*)self + 16));
             // With ShowActivated false, the WPF popup opens without taking focus.
             AccessIncomingCallPopup(callPopup).ShowActivated = false;
             AccessIncomingCallPopup(callPopup).DataContext = chatNotifyViewModel;
@@ -909,7 +909,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void cxt(PCDirectoryApp* self, int callsLeft)
+    internal static unsafe void EndIncomingCall(PCDirectoryApp* self, int callsLeft)
     {
         // The popup is destroyed and the sound stopped only when no calls remain.
         bool flag = callsLeft == 0;
@@ -922,12 +922,12 @@ internal partial class Module1
                 AccessIncomingCallPopup(callPopup).Destroy();
                 SetIncomingCallPopup(callPopup, (IxraVan.IncomingCallPopup)null);
             }
-            GetPreferences((ex*)((ulong)((long)self) + (ulong)40L)).stopIncomingCallNotificationSound();
+            GetPreferences((ex*)((byte*)self + 40)).stopIncomingCallNotificationSound();
         }
         *(sbyte*)((ulong)((long)self) + (ulong)113L) = 0;
     }
 
-    internal static unsafe void cxu(PCDirectoryApp* self, WTL.CString* from, WTL.CString* icon)
+    internal static unsafe void ShowIncomingVideoCall(PCDirectoryApp* self, WTL.CString* from, WTL.CString* icon)
     {
         // Any chat popup is destroyed first, so a chat popup and a call popup are not shown
         // together.
@@ -956,7 +956,7 @@ internal partial class Module1
                 chatNotifyViewModel.From = new string(ptr);
                 ptr = (char*)(*(int*)icon);
                 chatNotifyViewModel.IconPath = new string(ptr);
-                chatNotifyViewModel.AssetURL = GetRootString((pu*)((ulong)((long)self) + (ulong)16L));
+                chatNotifyViewModel.AssetURL = GetRootString((pu*)((byte*)self + 16));
                 // Only this path marks the view model as a video call.
                 chatNotifyViewModel.IsVideoCall = true;
                 AccessIncomingCallPopup(callPopup).ShowActivated = false;
@@ -972,7 +972,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void cxw(PCDirectoryApp* self, WTL.CString* from, WTL.CString* msg, WTL.CString* icon, WTL.CString* tag, [MarshalAs(UnmanagedType.U1)] bool mute)
+    internal static unsafe void ShowNewChatMessage(PCDirectoryApp* self, WTL.CString* from, WTL.CString* msg, WTL.CString* icon, WTL.CString* tag, [MarshalAs(UnmanagedType.U1)] bool mute)
     {
         // While byte 113 is set by a call popup, chat notifications are dropped entirely: no
         // sound, no popup and no taskbar flash.
@@ -996,11 +996,11 @@ internal partial class Module1
                 bool flag4 = !mute;
                 if (flag4)
                 {
-                    GetPreferences((ex*)((ulong)((long)self) + (ulong)40L)).playNotificationSound();
+                    GetPreferences((ex*)((byte*)self + 40)).playNotificationSound();
                 }
                 *(int*)((ulong)((long)self) + (ulong)264L) = (int)tickCount;
             }
-            bool showNotifications = GetPreferences((ex*)((ulong)((long)self) + (ulong)40L)).ShowNotifications;
+            bool showNotifications = GetPreferences((ex*)((byte*)self + 40)).ShowNotifications;
             if (showNotifications)
             {
                 SetNewChatMessagePopup(chatPopup, new IxraVan.NewChatMessagePopup());
@@ -1013,7 +1013,7 @@ internal partial class Module1
                 chatNotifyViewModel.IconPath = new string(ptr);
                 ptr = (char*)(*(int*)tag);
                 chatNotifyViewModel.Tag = new string(ptr);
-                chatNotifyViewModel.AssetURL = GetRootString((pu*)((ulong)((long)self) + (ulong)16L));
+                chatNotifyViewModel.AssetURL = GetRootString((pu*)((byte*)self + 16));
                 AccessNewChatMessagePopup(chatPopup).ShowActivated = false;
                 AccessNewChatMessagePopup(chatPopup).DataContext = chatNotifyViewModel;
                 msclr.delegate_map.@internal.ma* delegateMap = (msclr.delegate_map.@internal.ma*)((ulong)((long)self) + (ulong)4L);
@@ -1025,27 +1025,27 @@ internal partial class Module1
                 AccessNewChatMessagePopup(chatPopup).Show();
             }
             // The taskbar flash depends only on FlashTaskBar, not on ShowNotifications.
-            bool flashTaskBar = GetPreferences((ex*)((ulong)((long)self) + (ulong)40L)).FlashTaskBar;
+            bool flashTaskBar = GetPreferences((ex*)((byte*)self + 40)).FlashTaskBar;
             if (flashTaskBar)
             {
-                cnr((CMainFrame*)((ulong)((long)self) + (ulong)124L));
+                FlashTaskbar((CMainFrame*)((byte*)self + 124));
             }
         }
     }
 
-    internal static unsafe void cxy(PCDirectoryApp* self, WTL.CString* assetURL, [MarshalAs(UnmanagedType.U1)] bool supportsUnifiedPreferences)
+    internal static unsafe void Register(PCDirectoryApp* self, WTL.CString* assetURL, [MarshalAs(UnmanagedType.U1)] bool supportsUnifiedPreferences)
     {
         *(sbyte*)((ulong)((long)self) + (ulong)12L) = 1;
         char* ptr = (char*)(*(int*)assetURL);
         // The asset URL stored here is the one every later popup copies into its view model.
-        SetRootString((pu*)((ulong)((long)self) + (ulong)16L), new string(ptr));
+        SetRootString((pu*)((byte*)self + 16), new string(ptr));
         *(bool*)((ulong)((long)self) + (ulong)114L) = supportsUnifiedPreferences;
-        SetRegistered((CMainFrame*)((ulong)((long)self) + (ulong)124L), true);
+        SetRegistered((CMainFrame*)((byte*)self + 124), true);
     }
 
-    internal static unsafe void cxz(PCDirectoryApp* self)
+    internal static unsafe void Unregister(PCDirectoryApp* self)
     {
-        SetRegistered((CMainFrame*)((ulong)((long)self) + (ulong)124L), false);
+        SetRegistered((CMainFrame*)((byte*)self + 124), false);
         *(sbyte*)((ulong)((long)self) + (ulong)12L) = 0;
     }
 }

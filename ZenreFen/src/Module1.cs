@@ -29,7 +29,7 @@ internal unsafe partial class Module1
         // integers throughout, so this code assumes a 32-bit process.
         if (uint.MaxValue / size < count)
         {
-            dhg();
+            ThrowBadArrayNewLength();
         }
         void* block;
         uint byteCount = count * size;
@@ -41,7 +41,7 @@ internal unsafe partial class Module1
             // byteCount.
             if (paddedCount <= byteCount)
             {
-                dhg();
+                ThrowBadArrayNewLength();
             }
             rawBlock = (uint)@new(paddedCount);
             if (rawBlock == 0u)
@@ -120,34 +120,34 @@ internal unsafe partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool ReleaseRefCount(CefRefCount* refCount)
     {
-        return dfu((int*)refCount, -1) == 0;
+        return AtomicAdd((int*)refCount, -1) == 0;
     }
 
     internal static void OnTitleChange(CefDisplayHandler* handler, cn* browser, cl* title)
     {
-        bxq(browser);
+        ReleaseRefPtr(browser);
     }
 
     internal static void OnFaviconUrlChange(CefDisplayHandler* handler, cn* browser, std.ld* iconUrls)
     {
-        bxq(browser);
+        ReleaseRefPtr(browser);
     }
 
     internal static void OnFullscreenModeChange(CefDisplayHandler* handler, cn* browser, [MarshalAs(UnmanagedType.U1)] bool fullscreen)
     {
-        bxq(browser);
+        ReleaseRefPtr(browser);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool OnTooltip(CefDisplayHandler* handler, cn* browser, cl* text)
     {
-        bxq(browser);
+        ReleaseRefPtr(browser);
         return false;
     }
 
     internal static void OnStatusMessage(CefDisplayHandler* handler, cn* browser, cl* value)
     {
-        bxq(browser);
+        ReleaseRefPtr(browser);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -155,76 +155,76 @@ internal unsafe partial class Module1
     {
         // Returning false leaves CEF's default handling in place, the same as in the other bool
         // callbacks here.
-        bxq(browser);
+        ReleaseRefPtr(browser);
         return false;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool OnAutoResize(CefDisplayHandler* handler, cn* browser, CefSize* newSize)
     {
-        bxq(browser);
+        ReleaseRefPtr(browser);
         return false;
     }
 
     internal static void OnLoadingProgressChange(CefDisplayHandler* handler, cn* browser, double progress)
     {
-        bxq(browser);
+        ReleaseRefPtr(browser);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool OnPreKeyEvent(CefKeyboardHandler* handler, cn* browser, cv* keyEvent, tagMSG* osEvent, bool* isKeyboardShortcut)
     {
-        bxq(browser);
+        ReleaseRefPtr(browser);
         return false;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool OnKeyEvent(CefKeyboardHandler* handler, cn* browser, cv* keyEvent, tagMSG* osEvent)
     {
-        bxq(browser);
+        ReleaseRefPtr(browser);
         return false;
     }
 
     internal static void OnAfterCreated(CefLifeSpanHandler* handler, cn* browser)
     {
-        bxq(browser);
+        ReleaseRefPtr(browser);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool DoClose(CefLifeSpanHandler* handler, cn* browser)
     {
-        bxq(browser);
+        ReleaseRefPtr(browser);
         return false;
     }
 
     internal static void OnBeforeClose(CefLifeSpanHandler* handler, cn* browser)
     {
-        bxq(browser);
+        ReleaseRefPtr(browser);
     }
 
     internal static void OnLoadingStateChange(CefLoadHandler* handler, cn* browser, [MarshalAs(UnmanagedType.U1)] bool isLoading, [MarshalAs(UnmanagedType.U1)] bool canGoBack, [MarshalAs(UnmanagedType.U1)] bool canGoForward)
     {
-        bxq(browser);
+        ReleaseRefPtr(browser);
     }
 
     internal static void OnProtocolExecution(CefRequestHandler* handler, cn* browser, cl* url, bool* allowOsExecution)
     {
-        bxq(browser);
+        ReleaseRefPtr(browser);
     }
 
     internal static void OnPluginCrashed(CefRequestHandler* handler, cn* browser, cl* pluginPath)
     {
-        bxq(browser);
+        ReleaseRefPtr(browser);
     }
 
     internal static void OnRenderViewReady(CefRequestHandler* handler, cn* browser)
     {
-        bxq(browser);
+        ReleaseRefPtr(browser);
     }
 
     internal static void OnRenderProcessTerminated(CefRequestHandler* handler, cn* browser, cef_termination_status_t status)
     {
-        bxq(browser);
+        ReleaseRefPtr(browser);
     }
 
     internal static void ConstructCriticalSection(ATL.CComCriticalSection* section)
@@ -235,8 +235,8 @@ internal unsafe partial class Module1
     {
         uint error;
         int result = 0;
-        // dfy returning zero signals failure; on success the method returns 0.
-        if (dfy((_RTL_CRITICAL_SECTION*)section, 0u, 0u) == 0)
+        // InitializeCriticalSectionEx returning zero signals failure; on success the method returns 0.
+        if (InitializeCriticalSectionEx((_RTL_CRITICAL_SECTION*)section, 0u, 0u) == 0)
         {
             error = GetLastError();
             uint hresult;
@@ -258,7 +258,7 @@ internal unsafe partial class Module1
 
     internal static void RegisterAtExit()
     {
-        _atexit_m((delegate*<void>)&bqs);
+        _atexit_m((delegate*<void>)&OnExit);
     }
 
     internal static int FormatString(char* buffer, uint bufferLength, char* format, sbyte* args)
@@ -276,11 +276,11 @@ internal unsafe partial class Module1
     {
         uint data = (uint)(*(int*)str);
         // The data pointer sits 12 bytes past its header, and the reference count is at the start
-        // of that header. A header at yg is never counted down. Any other header is freed through
-        // dhm once its count drops to zero or below.
-        if (!((int)(data - 12u) == (nint)yg) && InterlockedDecrement(data - 12u) <= 0)
+        // of that header. A header at EmptyStringHeader is never counted down. Any other header is freed through
+        // FreeStringBlock once its count drops to zero or below.
+        if (!((int)(data - 12u) == (nint)EmptyStringHeader) && InterlockedDecrement(data - 12u) <= 0)
         {
-            dhm(*(int*)str - 12);
+            FreeStringBlock(*(int*)str - 12);
         }
     }
 
@@ -291,24 +291,24 @@ internal unsafe partial class Module1
         newLength = copyLength + extraLength;
         if (newLength == 0)
         {
-            *(int*)dest = ye;
+            *(int*)dest = EmptyStringData;
             result = 1;
         }
-        else if (newLength >= copyLength && bri(dest, newLength) != 0)
+        else if (newLength >= copyLength && AllocBuffer(dest, newLength) != 0)
         {
             void* source = (void*)(copyIndex * 2 + *(int*)str);
             // Capacity is newLength characters plus a terminator, in bytes. copyLength characters
             // are copied starting at copyIndex.
-            int error = blu((void*)*(int*)dest, (uint)(newLength * 2 + 2), source, (uint)(copyLength << 1));
+            int error = memcpy_s((void*)*(int*)dest, (uint)(newLength * 2 + 2), source, (uint)(copyLength << 1));
             if (error == ErrnoNoMemory)
             {
-                bpd(HResultOutOfMemory);
+                AtlThrow(HResultOutOfMemory);
             }
-            // Out-of-memory also reaches this branch, so bpd is called first with the
+            // Out-of-memory also reaches this branch, so AtlThrow is called first with the
             // out-of-memory code and then with the invalid-argument code.
             if (error == ErrnoNoMemory || error == ErrnoInvalid || error == ErrnoRange)
             {
-                bpd(HResultInvalidArgument);
+                AtlThrow(HResultInvalidArgument);
                 result = 1;
             }
             else if (error == 0 || error == ErrnoTruncate)
@@ -317,7 +317,7 @@ internal unsafe partial class Module1
             }
             else
             {
-                bpd(HResultFail);
+                AtlThrow(HResultFail);
             }
         }
         return result;
@@ -335,42 +335,42 @@ internal unsafe partial class Module1
             {
                 return result;
             }
-            result = bri(str, newLength);
+            result = AllocBuffer(str, newLength);
             if (result == 0)
             {
                 return result;
             }
-            int error = blu((void*)*(int*)str, (uint)(newLength * 2 + 2), (void*)firstData, (uint)(firstLength * 2));
+            int error = memcpy_s((void*)*(int*)str, (uint)(newLength * 2 + 2), (void*)firstData, (uint)(firstLength * 2));
             if (error == ErrnoNoMemory)
             {
-                bpd(HResultOutOfMemory);
+                AtlThrow(HResultOutOfMemory);
             }
             if (error == ErrnoNoMemory || error == ErrnoInvalid || error == ErrnoRange)
             {
-                bpd(HResultInvalidArgument);
+                AtlThrow(HResultInvalidArgument);
             }
             else if (error != 0 && error != ErrnoTruncate)
             {
-                bpd(HResultFail);
+                AtlThrow(HResultFail);
                 return 0;
             }
             // The second part lands right after the first part's characters. Its capacity is the
             // remaining characters plus the terminator.
-            error = blu((void*)(firstLength * 2 + *(int*)str), (uint)((newLength - firstLength) * 2 + 2), (void*)secondData, (uint)(secondLength << 1));
+            error = memcpy_s((void*)(firstLength * 2 + *(int*)str), (uint)((newLength - firstLength) * 2 + 2), (void*)secondData, (uint)(secondLength << 1));
             if (error == 0 || error == ErrnoTruncate)
             {
                 return result;
             }
             if (error == ErrnoNoMemory)
             {
-                bpd(HResultOutOfMemory);
+                AtlThrow(HResultOutOfMemory);
             }
             if (error == ErrnoNoMemory || error == ErrnoInvalid || error == ErrnoRange)
             {
-                bpd(HResultInvalidArgument);
+                AtlThrow(HResultInvalidArgument);
             }
-            bpd(HResultFail);
-            bpd(HResultFail);
+            AtlThrow(HResultFail);
+            AtlThrow(HResultFail);
         }
         result = 0;
         return result;
@@ -379,13 +379,13 @@ internal unsafe partial class Module1
     internal static void EmptyString(WTL.CString* str)
     {
         uint data = (uint)(*(int*)str);
-        if (!((int)(data - 12u) == (nint)yg))
+        if (!((int)(data - 12u) == (nint)EmptyStringHeader))
         {
             if (InterlockedDecrement(data - 12u) <= 0)
             {
-                dhm(*(int*)str - 12);
+                FreeStringBlock(*(int*)str - 12);
             }
-            *(int*)str = ye;
+            *(int*)str = EmptyStringData;
         }
     }
 
@@ -403,12 +403,12 @@ internal unsafe partial class Module1
     {
         // The reference count sits 4 bytes before this pointer; in the other AddRef overloads it
         // is 8 bytes before.
-        dfu((int*)((byte*)client - 4), 1);
+        AtomicAdd((int*)((byte*)client - 4), 1);
     }
 
     internal static void AddRef(BrowserProcessHandler* handler)
     {
-        dfu((int*)((byte*)handler - 8), 1);
+        AtomicAdd((int*)((byte*)handler - 8), 1);
     }
 
     internal static void DestroyHandler(CefClient* handler)
@@ -452,7 +452,7 @@ internal unsafe partial class Module1
 
     internal static void AddRef(CookieFlushCompletion* completion)
     {
-        dfu((int*)((byte*)completion - 8), 1);
+        AtomicAdd((int*)((byte*)completion - 8), 1);
     }
 
     internal static void DestroyHandler(CefCompletionCallback* callback)
@@ -462,9 +462,9 @@ internal unsafe partial class Module1
     internal static void DestroyStream(std.ee* stream)
     {
         std.ee* ios = (std.ee*)((byte*)stream + 104);
-        // Works on the subobject at offset 104, calling bys before dgg.
-        bys(ios);
-        dgg((std.gi*)ios);
+        // Works on the subobject at offset 104, calling DestroyBasicIos before DestroyIosBase.
+        DestroyBasicIos(ios);
+        DestroyIosBase((std.gi*)ios);
     }
 
     [SecuritySafeCritical]
@@ -548,7 +548,7 @@ internal unsafe partial class Module1
         uint router = (uint)(*(int*)reference);
         if (router != 0u)
         {
-            bzq(router + 4u);
+            ReleaseRefCounted(router + 4u);
         }
     }
 
@@ -617,7 +617,7 @@ internal unsafe partial class Module1
         // A self-move would release the contents before copying them, so it is skipped.
         if (str != right)
         {
-            cag(str, true, 0u);
+            TidyString(str, true, 0u);
             MoveString(str, right);
         }
         return str;
@@ -655,7 +655,7 @@ internal unsafe partial class Module1
         // A null or zero-length source clears any existing string and still returns true.
         if (source != null && sourceLength != 0u)
         {
-            cav(str);
+            AllocCefStringIfNeeded(str);
             _cef_string_utf16_t* target = *(_cef_string_utf16_t**)((byte*)str + 4);
             // With copy false, CEF refers to the caller's characters, so they must outlive the
             // string.
@@ -717,9 +717,9 @@ internal unsafe partial class Module1
         }
         *(int*)((byte*)str + 16) = *(int*)((byte*)right + 16);
         *(int*)((byte*)str + 20) = *(int*)((byte*)right + 20);
-        // Resets right through cag after its contents have moved; the moved-from string stays
+        // Resets right through TidyString after its contents have moved; the moved-from string stays
         // usable.
-        cag(right, false, 0u);
+        TidyString(right, false, 0u);
     }
 
     internal static void TidyBuffer(std.gf* buffer)
@@ -729,19 +729,19 @@ internal unsafe partial class Module1
         if ((*(int*)((byte*)buffer + 60) & 1) != 0)
         {
             sbyte* end;
-            if (dgm((std.gh*)buffer) != null)
+            if (pptr((std.gh*)buffer) != null)
             {
-                end = dgj((std.gh*)buffer);
+                end = epptr((std.gh*)buffer);
             }
             else
             {
-                end = dgl((std.gh*)buffer);
+                end = egptr((std.gh*)buffer);
             }
-            uint length = (uint)end - (uint)dgp((std.gh*)buffer);
-            Deallocate((void*)dgp((std.gh*)buffer), length, 1u);
+            uint length = (uint)end - (uint)eback((std.gh*)buffer);
+            Deallocate((void*)eback((std.gh*)buffer), length, 1u);
         }
-        dgk((std.gh*)buffer, 0, 0, 0);
-        dgi((std.gh*)buffer, 0, 0);
+        setg((std.gh*)buffer, 0, 0, 0);
+        setp((std.gh*)buffer, 0, 0);
         *(int*)((byte*)buffer + 56) = 0;
         *(int*)((byte*)buffer + 60) = *(int*)((byte*)buffer + 60) & -2;
     }
@@ -877,7 +877,7 @@ internal unsafe partial class Module1
                 EraseMapTree(tree, *(std.gs**)((byte*)node + 8));
                 node = *(std.gs**)node;
                 // The value at offset 16 is destroyed before the 40-byte node is freed.
-                cci((std.el*)((byte*)rootNode + 16), 0u);
+                DestroyMapValue((std.el*)((byte*)rootNode + 16), 0u);
                 Deallocate((void*)rootNode, 1u, 40u);
                 rootNode = node;
             } while (*((sbyte*)node + 13) == 0);
@@ -924,9 +924,9 @@ internal unsafe partial class Module1
         uint length;
         sbyte* buffer;
         int byteCount = (int)((byte*)last - (byte*)first);
-        // Element count is bytes / 4, one 32-bit pointer per element. If cce fails, the vector is
+        // Element count is bytes / 4, one 32-bit pointer per element. If BuyVector fails, the vector is
         // left unchanged.
-        if (cce(vector, (uint)(byteCount >> 2)))
+        if (BuyVector(vector, (uint)(byteCount >> 2)))
         {
             buffer = *(sbyte**)vector;
             length = (uint)byteCount;
@@ -937,7 +937,7 @@ internal unsafe partial class Module1
 
     internal static std.gw* CreateSetNode(std.gy* set, int* value)
     {
-        std.gw* node = ccm(set);
+        std.gw* node = AllocateSetNode(set);
         *((sbyte*)node + 12) = 0;
         *((sbyte*)node + 13) = 0;
         int* valueSlot = (int*)((byte*)node + 16);

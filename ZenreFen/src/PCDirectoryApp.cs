@@ -23,7 +23,7 @@ internal partial struct PCDirectoryApp
 
         private PCDirectoryApp* Self
         {
-            get { return (PCDirectoryApp*)((long)m_p_native_target + 16L); }
+            get { return (PCDirectoryApp*)((byte*)m_p_native_target + 16); }
         }
 
         public void onDownloadEvent(object sender, EventArgs e)
@@ -33,7 +33,7 @@ internal partial struct PCDirectoryApp
 
         public void onIncomingCallClicked(object sender, EventArgs e)
         {
-            Module1.cwy(Self, sender, e);
+            Module1.OnIncomingCallClicked(Self, sender, e);
         }
 
         public void onIncomingCallClosed(object sender, EventArgs e)
@@ -83,18 +83,18 @@ internal partial class Module1
             block[i] = 0;
         }
         PCDirectoryApp* app = (PCDirectoryApp*)(block + 16);
-        InitDelegateProxyRoot((ml*)((long)app + 8L));
-        InitStringRoot((pu*)((long)app + 16L));
-        InitWaitingForConnectionWindowRoot((ps*)((long)app + 20L));
-        InitNewChatMessagePopupRoot((pr*)((long)app + 24L));
-        InitIncomingCallPopupRoot((pq*)((long)app + 28L));
-        InitAdvancedPreferencesWindowRoot((po*)((long)app + 36L));
-        SetPreferences(InitPreferencesRoot((ex*)((long)app + 40L)), new Preferences());
-        InitDownloadsRoot((pl*)((long)app + 52L));
-        InitSelectShareRoot((pk*)((long)app + 56L));
-        InitGeolocationPermissionWindowRoot((pj*)((long)app + 60L));
-        SetDownloadItems(InitDownloadItemsRoot((ph*)((long)app + 104L)), new ObservableCollection<DownloadItem>());
-        *((BrowserProcessHandler**)((long)app + 120L)) = (BrowserProcessHandler*)@new((uint)sizeof(BrowserProcessHandler));
+        InitDelegateProxyRoot((ml*)((byte*)app + 8));
+        InitStringRoot((pu*)((byte*)app + 16));
+        InitWaitingForConnectionWindowRoot((ps*)((byte*)app + 20));
+        InitNewChatMessagePopupRoot((pr*)((byte*)app + 24));
+        InitIncomingCallPopupRoot((pq*)((byte*)app + 28));
+        InitAdvancedPreferencesWindowRoot((po*)((byte*)app + 36));
+        SetPreferences(InitPreferencesRoot((ex*)((byte*)app + 40)), new Preferences());
+        InitDownloadsRoot((pl*)((byte*)app + 52));
+        InitSelectShareRoot((pk*)((byte*)app + 56));
+        InitGeolocationPermissionWindowRoot((pj*)((byte*)app + 60));
+        SetDownloadItems(InitDownloadItemsRoot((ph*)((byte*)app + 104)), new ObservableCollection<DownloadItem>());
+        *((BrowserProcessHandler**)((byte*)app + 120)) = (BrowserProcessHandler*)@new((uint)sizeof(BrowserProcessHandler));
         return app;
     }
 
@@ -103,7 +103,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void OnNotificationClicked(PCDirectoryApp* app, object sender, EventArgs e)
     {
-        cxd(app);
+        ActivateMainFrame(app);
         int tag = NewCString(((ChatNotifyViewModel)((NewChatMessagePopup)sender).DataContext).Tag ?? "");
         cxe(app, (WTL.CString*)&tag);
         ReleaseStringData((WTL.CString*)&tag);
@@ -114,7 +114,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe int NewCString(string text)
     {
-        int str = ye;
+        int str = EmptyStringData;
         fixed (char* chars = text)
         {
             ConcatCopy((WTL.CString*)&str, 0, null, text.Length, chars);
@@ -124,16 +124,16 @@ internal partial class Module1
 
     internal static unsafe void OnNotificationClosed(PCDirectoryApp* app, object sender, EventArgs e)
     {
-        SetNewChatMessagePopup((pr*)((long)app + 24L), null);
+        SetNewChatMessagePopup((pr*)((byte*)app + 24), null);
     }
 
     /// <summary>
-    /// The root is cleared before cxt, so cxt only ends the ring of the popup that closed.
+    /// The root is cleared before EndIncomingCall, so EndIncomingCall only ends the ring of the popup that closed.
     /// </summary>
     internal static unsafe void OnIncomingCallClosed(PCDirectoryApp* app, object sender, EventArgs e)
     {
-        SetIncomingCallPopup((pq*)((long)app + 28L), null);
-        cxt(app, 0);
+        SetIncomingCallPopup((pq*)((byte*)app + 28), null);
+        EndIncomingCall(app, 0);
     }
 
     /// <summary>
@@ -151,7 +151,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void cnf(CMainFrame* frame, [MarshalAs(UnmanagedType.U1)] bool show)
+    internal static unsafe void ShowFrame(CMainFrame* frame, [MarshalAs(UnmanagedType.U1)] bool show)
     {
         if (show)
         {
@@ -159,17 +159,17 @@ internal partial class Module1
         }
         else
         {
-            ShowWindow(*((HWND__**)((long)frame + 4L)), 0); // SW_HIDE
+            ShowWindow(*((HWND__**)((byte*)frame + 4)), 0); // SW_HIDE
         }
     }
 
     /// <summary>
     /// Draws the count on a red disc, sized by GetScalePercent, and sets it as the window's small
-    /// icon. The icon is kept at offset 112 until coh frees it.
+    /// icon. The icon is kept at offset 112 until DestroyBadge frees it.
     /// </summary>
-    internal static unsafe void cnz(CMainFrame* frame, int count)
+    internal static unsafe void SetBadge(CMainFrame* frame, int count)
     {
-        coh(frame);
+        DestroyBadge(frame);
         int size = 16 * GetScalePercent() / 100;
         Gdiplus.Bitmap bitmap;
         Gdiplus.Graphics graphics;
@@ -196,8 +196,8 @@ internal partial class Module1
         HICON__* icon = null;
         if (GetHicon(&bitmap, &icon) == Gdiplus.Status.Ok)
         {
-            *((int*)((long)frame + 112L)) = (int)icon;
-            SendMessageW(*((int*)((long)frame + 4L)), 128u, 0u, (int)icon); // WM_SETICON, ICON_SMALL
+            *((int*)((byte*)frame + 112)) = (int)icon;
+            SendMessageW(*((int*)((byte*)frame + 4)), 128u, 0u, (int)icon); // WM_SETICON, ICON_SMALL
         }
         DeleteStringFormat(&format);
         DeleteFont(&font);
@@ -208,42 +208,42 @@ internal partial class Module1
         GdipDisposeImage(image);
     }
 
-    internal static unsafe void cod(CMainFrame* frame)
+    internal static unsafe void ClearBadge(CMainFrame* frame)
     {
-        SendMessageW(*((int*)((long)frame + 4L)), 128u, 0u, 0); // WM_SETICON, ICON_SMALL
-        coh(frame);
+        SendMessageW(*((int*)((byte*)frame + 4)), 128u, 0u, 0); // WM_SETICON, ICON_SMALL
+        DestroyBadge(frame);
     }
 
-    internal static unsafe void coh(CMainFrame* frame)
+    internal static unsafe void DestroyBadge(CMainFrame* frame)
     {
-        int icon = *((int*)((long)frame + 112L));
+        int icon = *((int*)((byte*)frame + 112));
         if (icon != 0)
         {
             DestroyIcon((HICON__*)icon);
-            *((int*)((long)frame + 112L)) = 0;
+            *((int*)((byte*)frame + 112)) = 0;
         }
     }
 
     /// <summary>
     /// Flashes the taskbar button until the window comes to the foreground.
     /// </summary>
-    internal static unsafe void cnr(CMainFrame* frame)
+    internal static unsafe void FlashTaskbar(CMainFrame* frame)
     {
-        int* info = stackalloc int[5] { 20, *((int*)((long)frame + 4L)), 14, 0, 0 }; // FLASHW_TRAY | FLASHW_TIMERNOFG
+        int* info = stackalloc int[5] { 20, *((int*)((byte*)frame + 4)), 14, 0, 0 }; // FLASHW_TRAY | FLASHW_TIMERNOFG
         FlashWindowEx(info);
     }
 
-    internal static unsafe void cyt(PCDirectoryApp* app, ushort deviceID, Jabra_HidInput translatedData, [MarshalAs(UnmanagedType.U1)] bool buttonInData)
+    internal static unsafe void SendHeadsetInput(PCDirectoryApp* app, ushort deviceID, Jabra_HidInput translatedData, [MarshalAs(UnmanagedType.U1)] bool buttonInData)
     {
-        SendHeadsetEvent(GetBrowserProcessHandler((lz*)((long)app + 120L)), deviceID, translatedData.ToString(), buttonInData);
+        SendHeadsetEvent(GetBrowserProcessHandler((lz*)((byte*)app + 120)), deviceID, translatedData.ToString(), buttonInData);
     }
 
-    internal static unsafe void cyz(PCDirectoryApp* app, ushort deviceId)
+    internal static unsafe void SendHeadsetDevice(PCDirectoryApp* app, ushort deviceId)
     {
-        SendHeadsetEvent(GetBrowserProcessHandler((lz*)((long)app + 120L)), deviceId, "DeviceAttached", true);
+        SendHeadsetEvent(GetBrowserProcessHandler((lz*)((byte*)app + 120)), deviceId, "DeviceAttached", true);
     }
 
-    internal static List<ShareableWindow> cwn()
+    internal static List<ShareableWindow> ListShareableScreens()
     {
         var screens = new List<ShareableWindow>();
         EnumDisplayMonitors(IntPtr.Zero, IntPtr.Zero, (monitor, hdc, rect, data) =>
@@ -257,7 +257,7 @@ internal partial class Module1
     /// <summary>
     /// The visible top-level windows that have a title.
     /// </summary>
-    internal static List<ShareableWindow> cwm()
+    internal static List<ShareableWindow> ListShareableTopLevelWindows()
     {
         var windows = new List<ShareableWindow>();
         EnumWindows((hwnd, data) =>
@@ -278,17 +278,17 @@ internal partial class Module1
     /// Loads wlanapi.dll into offset 0 and the WLAN functions into 4 to 20; without the library
     /// every slot stays 0.
     /// </summary>
-    internal static unsafe void cvw(WifiDetector* detector)
+    internal static unsafe void LoadWlanApi(WifiDetector* detector)
     {
         uint library = LoadLibraryW("wlanapi.dll");
         *((int*)detector) = (int)library;
         if (library != 0u)
         {
-            *((int*)((long)detector + 4L)) = (int)GetProcAddress(library, "WlanOpenHandle");
-            *((int*)((long)detector + 8L)) = (int)GetProcAddress(library, "WlanCloseHandle");
-            *((int*)((long)detector + 12L)) = (int)GetProcAddress(library, "WlanEnumInterfaces");
-            *((int*)((long)detector + 16L)) = (int)GetProcAddress(library, "WlanQueryInterface");
-            *((int*)((long)detector + 20L)) = (int)GetProcAddress(library, "WlanFreeMemory");
+            *((int*)((byte*)detector + 4)) = (int)GetProcAddress(library, "WlanOpenHandle");
+            *((int*)((byte*)detector + 8)) = (int)GetProcAddress(library, "WlanCloseHandle");
+            *((int*)((byte*)detector + 12)) = (int)GetProcAddress(library, "WlanEnumInterfaces");
+            *((int*)((byte*)detector + 16)) = (int)GetProcAddress(library, "WlanQueryInterface");
+            *((int*)((byte*)detector + 20)) = (int)GetProcAddress(library, "WlanFreeMemory");
         }
     }
 }

@@ -35,11 +35,11 @@ internal partial class Module1
             windowClass[10] = (int)className;
             RegisterClassExW(windowClass);
         }
-        CMainFrame* frame = (CMainFrame*)((long)g_pcDirectoryApp + 124L);
-        *((int*)((long)frame + 4L)) = (int)CreateWindowExW(0u, "ZenreFenMainFrame", "ZenreFen Directory", 0x00CF0000u, int.MinValue, int.MinValue, int.MinValue, int.MinValue, null, null, instance, null); // WS_OVERLAPPEDWINDOW, CW_USEDEFAULT
+        CMainFrame* frame = (CMainFrame*)((byte*)g_pcDirectoryApp + 124);
+        *((int*)((byte*)frame + 4)) = (int)CreateWindowExW(0u, "ZenreFenMainFrame", "ZenreFen Directory", 0x00CF0000u, int.MinValue, int.MinValue, int.MinValue, int.MinValue, null, null, instance, null); // WS_OVERLAPPEDWINDOW, CW_USEDEFAULT
 
-        int uri = NewCString(GetPreferences((ex*)((long)g_pcDirectoryApp + 40L)).GetInitialURL());
-        cxp(g_pcDirectoryApp, (WTL.CString*)&uri);
+        int uri = NewCString(GetPreferences((ex*)((byte*)g_pcDirectoryApp + 40)).GetInitialURL());
+        LoadURI(g_pcDirectoryApp, (WTL.CString*)&uri);
         ReleaseStringData((WTL.CString*)&uri);
 
         ShowMainFrame(g_pcDirectoryApp, true);
@@ -51,7 +51,7 @@ internal partial class Module1
         if (message == 2u) // WM_DESTROY
         {
             int handled;
-            OnDestroy((CMainFrame*)((long)g_pcDirectoryApp + 124L), message, wParam, lParam, &handled);
+            OnDestroy((CMainFrame*)((byte*)g_pcDirectoryApp + 124), message, wParam, lParam, &handled);
             Application.Current.Shutdown();
             return 0;
         }

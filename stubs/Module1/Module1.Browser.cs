@@ -15,9 +15,9 @@ internal unsafe partial class Module1
         SendToPage(handler, "buh");
     }
 
-    internal static void btg(BrowserProcessHandler* handler, bool active)
+    internal static void SetActive(BrowserProcessHandler* handler, bool active)
     {
-        SendToPage(handler, "btg", active);
+        SendToPage(handler, "SetActive", active);
     }
 
     internal static void btq(BrowserProcessHandler* handler, WTL.CString* tag)
@@ -35,9 +35,9 @@ internal unsafe partial class Module1
         SendToPage(handler, "btj");
     }
 
-    internal static void bti(BrowserProcessHandler* handler, WTL.CString* uri)
+    internal static void LoadURI(BrowserProcessHandler* handler, WTL.CString* uri)
     {
-        SendToPage(handler, "bti", new string((char*)(*(int*)uri)));
+        SendToPage(handler, "LoadURI", new string((char*)(*(int*)uri)));
     }
 
     internal static void btt(BrowserProcessHandler* handler)

@@ -9,8 +9,8 @@ using System.Threading;
 internal unsafe partial class Module1
 {
     // The shared empty WTL CString: a 12-byte header (refs -1, length 0, alloc 0) and its data.
-    internal static readonly int yg = NewEmptyStringHeader();
-    internal static readonly int ye = yg + 12;
+    internal static readonly int EmptyStringHeader = NewEmptyStringHeader();
+    internal static readonly int EmptyStringData = EmptyStringHeader + 12;
 
     private static int NewEmptyStringHeader()
     {
@@ -22,25 +22,23 @@ internal unsafe partial class Module1
         return (int)header;
     }
 
-    // AtlThrow
-    internal static void bpd(int hr)
+    internal static void AtlThrow(int hr)
     {
         throw new COMException("AtlThrow", hr);
     }
 
-    // AtlThrowLastWin32
-    internal static void cdf()
+    internal static void AtlThrowLastWin32()
     {
         uint error = GetLastError();
-        bpd((int)error <= 0 ? (int)error : (int)(error & 65535u | 2147942400u));
+        AtlThrow((int)error <= 0 ? (int)error : (int)(error & 65535u | 2147942400u));
     }
 
     // WTL CString::AllocBuffer
-    internal static int bri(WTL.CString* str, int length)
+    internal static int AllocBuffer(WTL.CString* str, int length)
     {
         if (length == 0)
         {
-            *(int*)str = ye;
+            *(int*)str = EmptyStringData;
             return 1;
         }
         int* header = (int*)malloc((uint)(12 + (length + 1) * 2));
@@ -57,13 +55,12 @@ internal unsafe partial class Module1
     }
 
     // WTL CString block free
-    internal static void dhm(int block)
+    internal static void FreeStringBlock(int block)
     {
         free((void*)block);
     }
 
-    // memcpy_s
-    internal static int blu(void* destination, uint destinationSize, void* source, uint count)
+    internal static int memcpy_s(void* destination, uint destinationSize, void* source, uint count)
     {
         if (count == 0u)
         {
@@ -85,8 +82,7 @@ internal unsafe partial class Module1
         return 0;
     }
 
-    // memmove_s
-    internal static int cdc(void* destination, uint destinationSize, void* source, uint count)
+    internal static int memmove_s(void* destination, uint destinationSize, void* source, uint count)
     {
         if (count == 0u)
         {
@@ -105,25 +101,25 @@ internal unsafe partial class Module1
     }
 
     // CSimpleStringT::Reallocate: the 16-byte header (manager, length, alloc, refs) moves with its data.
-    internal static void ckf(ATL.fb* str, int length)
+    internal static void Reallocate(ATL.fb* str, int length)
     {
         int* header = (int*)_recalloc((void*)(*(int*)str - 16), 1u, (uint)(16 + (length + 1) * 2));
         if (header == null)
         {
-            bpd(HResultOutOfMemory);
+            AtlThrow(HResultOutOfMemory);
         }
         header[2] = length;
         *(int*)str = (int)header + 16;
     }
 
     // CSimpleStringT::Fork: an unshared copy of the data, the old block released.
-    internal static void ckg(ATL.fb* str, int length)
+    internal static void Fork(ATL.fb* str, int length)
     {
         int* oldHeader = (int*)(*(int*)str - 16);
         int* header = (int*)malloc((uint)(16 + (length + 1) * 2));
         if (header == null)
         {
-            bpd(HResultOutOfMemory);
+            AtlThrow(HResultOutOfMemory);
         }
         header[0] = oldHeader[0];
         header[1] = oldHeader[1];
@@ -139,7 +135,7 @@ internal unsafe partial class Module1
 
     // CStringT::LoadString
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool ckh(ATL.mi* str, HINSTANCE__* instance, uint id)
+    internal static bool LoadString(ATL.mi* str, HINSTANCE__* instance, uint id)
     {
         char* resource;
         int length = LoadStringW(instance, id, &resource, 0);
@@ -155,14 +151,14 @@ internal unsafe partial class Module1
     }
 
     // AtlFindStringResourceInstance: the module's string table block that holds the id.
-    internal static HINSTANCE__* cdi(uint id, int language)
+    internal static HINSTANCE__* AtlFindStringResourceInstance(uint id, int language)
     {
         HINSTANCE__* instance = GetModuleHandleW(null);
         return FindResourceExW(instance, (char*)6, (char*)((id >> 4) + 1u), (ushort)language) != null ? instance : null;
     }
 
     // CUpdateUIBase::UIUpdateMenuBarElement: a MENUITEMINFOW with the element's state and text.
-    internal static void cmt(int id, WTL.CUpdateUIBase._AtlUpdateUIData* data, uint menu)
+    internal static void UIUpdateMenuBarElement(int id, WTL.CUpdateUIBase._AtlUpdateUIData* data, uint menu)
     {
         int* info = stackalloc int[12];
         ushort state = *(ushort*)data;
@@ -179,7 +175,7 @@ internal unsafe partial class Module1
     }
 
     // CUpdateUIBase destructor
-    internal static void cmq(WTL.CUpdateUIBase* updateUI)
+    internal static void DestroyUpdateUI(WTL.CUpdateUIBase* updateUI)
     {
         WTL.CUpdateUIBase._AtlUpdateUIMap* map = *(WTL.CUpdateUIBase._AtlUpdateUIMap**)((byte*)updateUI + 12);
         WTL.CUpdateUIBase._AtlUpdateUIData* data = *(WTL.CUpdateUIBase._AtlUpdateUIData**)((byte*)updateUI + 16);
@@ -197,19 +193,13 @@ internal unsafe partial class Module1
         ClearArray((ATL.fc*)updateUI);
     }
 
-    // InitializeCriticalSectionEx
-    internal static int dfy(_RTL_CRITICAL_SECTION* section, uint spinCount, uint flags)
-    {
-        return InitializeCriticalSectionEx(section, spinCount, flags);
-    }
-
     // IsWindowsVistaOrGreater and IsWindows7OrGreater
-    internal static bool cle()
+    internal static bool IsWindowsVistaOrGreater()
     {
         return Environment.OSVersion.Version >= new Version(6, 0);
     }
 
-    internal static bool cld()
+    internal static bool IsWindows7OrGreater()
     {
         return Environment.OSVersion.Version >= new Version(6, 1);
     }
@@ -240,40 +230,40 @@ internal unsafe partial class Module1
     }
 
     // std::_Throw_bad_array_new_length
-    internal static void dhg()
+    internal static void ThrowBadArrayNewLength()
     {
         throw new OverflowException("bad array new length");
     }
 
     // vector<CefRefPtr>::_Reserve: room for count more, growing by half.
-    internal static void ctu(std.oe* vector, uint count)
+    internal static void ReserveVector(std.oe* vector, uint count)
     {
         int first = *(int*)vector;
         uint size = (uint)(*(int*)((byte*)vector + 4) - first) >> 2;
         uint capacity = (uint)(*(int*)((byte*)vector + 8) - first) >> 2;
         if (1073741823u - size < count)
         {
-            dhg();
+            ThrowBadArrayNewLength();
         }
         if (capacity < size + count)
         {
             uint newCapacity = 1073741823u - capacity / 2u < capacity ? 0u : capacity + capacity / 2u;
-            ctx(vector, Math.Max(newCapacity, size + count));
+            ReallocateVector(vector, Math.Max(newCapacity, size + count));
         }
     }
 
     // CefRefPtr copy- and move-construct in place
-    internal static void cue(std.os* allocator, int where, od* value)
+    internal static void ConstructRefPtr(std.os* allocator, int where, od* value)
     {
-        cti((od*)where, value);
+        CopyRefPtr((od*)where, value);
     }
 
-    internal static void cue(std.os* allocator, od* where, od* value)
+    internal static void ConstructRefPtr(std.os* allocator, od* where, od* value)
     {
-        cti(where, value);
+        CopyRefPtr(where, value);
     }
 
-    internal static void cud(std.os* allocator, int where, od* value)
+    internal static void MoveConstructRefPtr(std.os* allocator, int where, od* value)
     {
         *(int*)where = *(int*)value;
         *(int*)value = 0;
@@ -281,13 +271,13 @@ internal unsafe partial class Module1
 
     // vector::_Buy for CefString (12 bytes) and pointer elements
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool ckv(std.ld* vector, uint count)
+    internal static bool BuyVector(std.ld* vector, uint count)
     {
         return BuyVector((int*)vector, count, 12u);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool cce(std.eo* vector, uint count)
+    internal static bool BuyVector(std.eo* vector, uint count)
     {
         return BuyVector((int*)vector, count, 4u);
     }
@@ -308,7 +298,7 @@ internal unsafe partial class Module1
     }
 
     // set<int>::_Buynode0: a 20-byte node whose links point at the head.
-    internal static std.gw* ccm(std.gy* set)
+    internal static std.gw* AllocateSetNode(std.gy* set)
     {
         int* node = (int*)Allocate(1u, 20u, true);
         node[0] = *(int*)set;
@@ -318,7 +308,7 @@ internal unsafe partial class Module1
     }
 
     // A 24-byte tree head node linked to itself.
-    internal static void* dcm(std.py* container)
+    internal static void* CreateTreeHeadNode(std.py* container)
     {
         int* head = (int*)Allocate(1u, 24u, true);
         head[0] = (int)head;
@@ -330,16 +320,16 @@ internal unsafe partial class Module1
     }
 
     // The map node's value: a std::string.
-    internal static void cci(std.el* value, uint flags)
+    internal static void DestroyMapValue(std.el* value, uint flags)
     {
-        cag((std.ci*)value, true, 0u);
+        TidyString((std.ci*)value, true, 0u);
     }
 
     // list::_Insert of one 8-byte value before where.
-    internal static void crc(std.ni* list, std.nf where, std.nh* value)
+    internal static void InsertListValue(std.ni* list, std.nf where, std.nh* value)
     {
         std.np* next = (std.np*)(*(int*)&where);
-        std.np* node = crb((std.nq*)list, next, (std.np*)(*(int*)((byte*)next + 4)));
+        std.np* node = CreateListNode((std.nq*)list, next, (std.np*)(*(int*)((byte*)next + 4)));
         *(long*)((byte*)node + 8) = *(long*)value;
         *(int*)((byte*)list + 4) = *(int*)((byte*)list + 4) + 1;
         *(int*)((byte*)next + 4) = (int)node;
@@ -347,7 +337,7 @@ internal unsafe partial class Module1
     }
 
     // basic_string::_Tidy: frees a heap buffer when built, back to the 16-byte inline buffer.
-    internal static void cag(std.ci* str, [MarshalAs(UnmanagedType.U1)] bool built, uint newSize)
+    internal static void TidyString(std.ci* str, [MarshalAs(UnmanagedType.U1)] bool built, uint newSize)
     {
         uint capacity = (uint)(*(int*)((byte*)str + 20));
         if (built && capacity >= 16u)
@@ -366,34 +356,34 @@ internal unsafe partial class Module1
 
     // basic_streambuf eback, pptr, egptr, epptr, setg and setp: the get and put areas are reached
     // through the pointers at 12 (first), 16, 28 (next), 32, 44 (count) and 48.
-    internal static sbyte* dgp(std.gh* buffer)
+    internal static sbyte* eback(std.gh* buffer)
     {
         return (sbyte*)(*(int*)(*(int*)((byte*)buffer + 12)));
     }
 
-    internal static sbyte* dgm(std.gh* buffer)
+    internal static sbyte* pptr(std.gh* buffer)
     {
         return (sbyte*)(*(int*)(*(int*)((byte*)buffer + 32)));
     }
 
-    internal static sbyte* dgl(std.gh* buffer)
+    internal static sbyte* egptr(std.gh* buffer)
     {
         return (sbyte*)(*(int*)(*(int*)((byte*)buffer + 28)) + *(int*)(*(int*)((byte*)buffer + 44)));
     }
 
-    internal static sbyte* dgj(std.gh* buffer)
+    internal static sbyte* epptr(std.gh* buffer)
     {
         return (sbyte*)(*(int*)(*(int*)((byte*)buffer + 32)) + *(int*)(*(int*)((byte*)buffer + 48)));
     }
 
-    internal static void dgk(std.gh* buffer, int first, int next, int last)
+    internal static void setg(std.gh* buffer, int first, int next, int last)
     {
         *(int*)(*(int*)((byte*)buffer + 12)) = first;
         *(int*)(*(int*)((byte*)buffer + 28)) = next;
         *(int*)(*(int*)((byte*)buffer + 44)) = last - next;
     }
 
-    internal static void dgi(std.gh* buffer, int first, int last)
+    internal static void setp(std.gh* buffer, int first, int last)
     {
         *(int*)(*(int*)((byte*)buffer + 16)) = first;
         *(int*)(*(int*)((byte*)buffer + 32)) = first;
@@ -401,7 +391,7 @@ internal unsafe partial class Module1
     }
 
     // basic_ios destruction: lets go of its stream buffer and tied stream.
-    internal static void bys(std.ee* ios)
+    internal static void DestroyBasicIos(std.ee* ios)
     {
         *(int*)((byte*)ios + 40) = 0;
         *(int*)((byte*)ios + 44) = 0;
@@ -409,7 +399,7 @@ internal unsafe partial class Module1
 
     // ios_base destruction: frees the word array (16-byte nodes), the callbacks (12-byte nodes)
     // and the locale.
-    internal static void dgg(std.gi* ios)
+    internal static void DestroyIosBase(std.gi* ios)
     {
         for (int node = *(int*)((byte*)ios + 28), next; node != 0; node = next)
         {
@@ -436,13 +426,13 @@ internal unsafe partial class Module1
     }
 
     // The exit-time destructor: headset callbacks after it are dropped.
-    internal static void bqs()
+    internal static void OnExit()
     {
         g_pcDirectoryApp = null;
     }
 
     // CefRefCount: an atomic add that returns the new count.
-    internal static int dfu(int* count, int delta)
+    internal static int AtomicAdd(int* count, int delta)
     {
         return Interlocked.Add(ref *count, delta);
     }
@@ -459,7 +449,7 @@ internal unsafe partial class Module1
     }
 
     // CefRefPtr destructors
-    internal static void bxq(cn* reference)
+    internal static void ReleaseRefPtr(cn* reference)
     {
         if (*(int*)reference != 0)
         {
@@ -467,23 +457,23 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void bxx(eb* reference)
+    internal static void ReleaseRefPtr(eb* reference)
     {
-        bxq((cn*)reference);
+        ReleaseRefPtr((cn*)reference);
     }
 
-    internal static void cis(eu* reference)
+    internal static void ReleaseRefPtr(eu* reference)
     {
-        bxq((cn*)reference);
+        ReleaseRefPtr((cn*)reference);
     }
 
-    internal static void cth(od* reference)
+    internal static void ReleaseRefPtr(od* reference)
     {
-        bxq((cn*)reference);
+        ReleaseRefPtr((cn*)reference);
     }
 
     // CefRefPtr copy
-    internal static void cti(od* destination, od* source)
+    internal static void CopyRefPtr(od* destination, od* source)
     {
         *(int*)destination = *(int*)source;
         if (*(int*)source != 0)
@@ -493,7 +483,7 @@ internal unsafe partial class Module1
     }
 
     // CefRefPtr assignment from a raw pointer
-    internal static void bxo(cn* reference, int pointer)
+    internal static void AssignRefPtr(cn* reference, int pointer)
     {
         if (pointer != 0)
         {
@@ -508,18 +498,13 @@ internal unsafe partial class Module1
     }
 
     // Release on the reference-counted base at this address
-    internal static void bzq(uint address)
-    {
-        CefRelease((int)address);
-    }
-
-    internal static void cts(uint address)
+    internal static void ReleaseRefCounted(uint address)
     {
         CefRelease((int)address);
     }
 
     // CefString copy constructor
-    internal static void bym(cl* target, cl* source)
+    internal static void CopyCefString(cl* target, cl* source)
     {
         *(int*)target = *(int*)source;
         *(int*)((byte*)target + 4) = 0;
@@ -532,7 +517,7 @@ internal unsafe partial class Module1
     }
 
     // CefString::AllocIfNeeded: an owned 12-byte cef_string_utf16_t.
-    internal static void cav(cl* str)
+    internal static void AllocCefStringIfNeeded(cl* str)
     {
         if (*(int*)((byte*)str + 4) == 0)
         {
