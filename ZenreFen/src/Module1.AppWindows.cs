@@ -16,7 +16,7 @@ internal partial class Module1
         // One byte is read at offset 12 from app, and any nonzero value counts as true. All of
         // these offsets are byte offsets into the native PCDirectoryApp layout and must match it
         // exactly.
-        return *((byte*)((long)app + 12L)) != 0;
+        return *((byte*)((byte*)app + 12)) != 0;
     }
 
     /// <summary>
@@ -24,7 +24,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void ShowAdvancedPreferences(PCDirectoryApp* app)
     {
-        var windowRoot = (po*)((long)app + 36L);
+        var windowRoot = (po*)((byte*)app + 36);
         // A closed WPF Window cannot be shown again. Any window that is missing or not visible is
         // therefore replaced by a new instance. A window that is already visible is only shown and
         // activated again.
@@ -46,7 +46,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void SetCount(PCDirectoryApp* app, int count)
     {
-        *((int*)((long)app + 108L)) = count;
+        *((int*)((byte*)app + 108)) = count;
         UpdateCount((CMainFrame*)((byte*)app + 124), count);
     }
 
@@ -56,7 +56,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void NotifyBrowserProcessHandler(PCDirectoryApp* app)
     {
-        buy(GetBrowserProcessHandler((lz*)((long)app + 120L)));
+        buy(GetBrowserProcessHandler((lz*)((byte*)app + 120)));
     }
 
     /// <summary>
@@ -65,7 +65,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void ShowDownloads(PCDirectoryApp* app)
     {
-        var windowRoot = (pl*)((long)app + 52L);
+        var windowRoot = (pl*)((byte*)app + 52);
         // The rule is the same as for the preferences window: a window that is missing or not
         // visible is replaced.
         if ((object)GetDownloads(windowRoot) == null || !AccessDownloads(windowRoot).IsVisible)
@@ -73,12 +73,12 @@ internal partial class Module1
             SetDownloads(windowRoot, new Downloads());
             // Every Downloads window is bound to the one collection kept at offset 104. Items
             // added while no window is open still appear when one is opened later.
-            AccessDownloads(windowRoot).DownloadItems = GetDownloadItems((ph*)((long)app + 104L));
+            AccessDownloads(windowRoot).DownloadItems = GetDownloadItems((ph*)((byte*)app + 104));
             Downloads downloads = AccessDownloads(windowRoot);
             // The handler is attached only when a new window was just created, so a window that
             // stays visible is never subscribed twice. The target passed is app - 16 and the map
             // is app + 4; with app at address 1000 the proxy gets 984 and the map is read at 1004.
-            downloads.OnDownloadEvent = (Downloads.DownloadEvent)Delegate.Combine(downloads.OnDownloadEvent, new Downloads.DownloadEvent(GetOrCreateDelegateProxy((msclr.delegate_map.@internal.ma*)((long)app + 4L), (PCDirectoryApp*)((long)app - 16L)).onDownloadEvent));
+            downloads.OnDownloadEvent = (Downloads.DownloadEvent)Delegate.Combine(downloads.OnDownloadEvent, new Downloads.DownloadEvent(GetOrCreateDelegateProxy((msclr.delegate_map.@internal.ma*)((byte*)app + 4), (PCDirectoryApp*)((byte*)app - 16)).onDownloadEvent));
         }
         // Show and Activate run for both a reused window and a new one. A window that is already
         // open is brought to the front instead of being duplicated.
@@ -100,7 +100,7 @@ internal partial class Module1
         // Inserting at index 0 keeps the newest download first. After the collection is bound to a
         // window, every change raises CollectionChanged, which WPF bindings expect on the UI
         // thread.
-        AccessDownloadItems((ph*)((long)app + 104L)).Insert(0, item);
+        AccessDownloadItems((ph*)((byte*)app + 104)).Insert(0, item);
     }
 
     /// <summary>
@@ -111,7 +111,7 @@ internal partial class Module1
     {
         // The enumerator is disposed in finally even if setting FullPath throws. Changing an
         // item's property does not modify the collection, so the enumeration stays valid.
-        IEnumerator<DownloadItem> enumerator = GetDownloadItems((ph*)((long)app + 104L)).GetEnumerator();
+        IEnumerator<DownloadItem> enumerator = GetDownloadItems((ph*)((byte*)app + 104)).GetEnumerator();
         try
         {
             while (enumerator.MoveNext())
@@ -138,7 +138,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void UpdateDownloadPercentage(PCDirectoryApp* app, int downloadID, int percentage)
     {
-        IEnumerator<DownloadItem> enumerator = GetDownloadItems((ph*)((long)app + 104L)).GetEnumerator();
+        IEnumerator<DownloadItem> enumerator = GetDownloadItems((ph*)((byte*)app + 104)).GetEnumerator();
         try
         {
             while (enumerator.MoveNext())
@@ -814,7 +814,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe PCDirectoryApp.delegate_proxy_type GetOrCreateDelegateProxy(msclr.delegate_map.@internal.ma* map, PCDirectoryApp* pNativeTarget)
     {
-        var proxyRoot = (ml*)((long)map + 4L);
+        var proxyRoot = (ml*)((byte*)map + 4);
         if (GetDelegateProxy(proxyRoot) == null)
         {
             SetDelegateProxy(proxyRoot, new PCDirectoryApp.delegate_proxy_type(pNativeTarget));
@@ -920,7 +920,7 @@ internal partial class Module1
     internal static unsafe std.py* InitializeContainer(std.py* container, std.pz* _Parg)
     {
         *((void**)((void*)container)) = null;
-        *((uint*)((long)container + 4L)) = 0U;
+        *((uint*)((byte*)container + 4)) = 0U;
         *((void**)((void*)container)) = CreateTreeHeadNode(container);
         return container;
     }

@@ -76,7 +76,7 @@ internal partial class Module1
         {
             // On allocation failure, AtlThrow gets this error code before the slot is written. The slot
             // then receives null if AtlThrow returns.
-            AtlThrow(-2147024882);
+            AtlThrow(HResultOutOfMemory);
         }
         *(int*)self = (int)ptr;
     }
@@ -101,8 +101,8 @@ internal partial class Module1
             free((void*)num);
             *(int*)self = 0;
         }
-        *(int*)((ulong)((long)self) + (ulong)4L) = 0;
-        *(int*)((ulong)((long)self) + (ulong)8L) = 0;
+        *(int*)((byte*)self + 4) = 0;
+        *(int*)((byte*)self + 8) = 0;
     }
 
     internal static unsafe void InsertListRange(std.ni* self, std.nf _Where, std.nh* _First, std.nh* _Last, std.forward_iterator_tag category)
@@ -115,7 +115,7 @@ internal partial class Module1
             do
             {
                 InsertListValue(self, _Where, _First);
-                _First = (std.nh*)((ulong)((long)_First) + (ulong)8L);
+                _First = (std.nh*)((byte*)_First + 8);
             }
             while ((long)_First != (long)_Last);
         }
@@ -135,7 +135,7 @@ internal partial class Module1
         {
             *(int*)ptr = (int)_Next;
         }
-        std.np* prevSlot = (std.np*)((ulong)((long)ptr) + (ulong)4L);
+        std.np* prevSlot = (std.np*)((byte*)ptr + 4);
         bool flag3 = prevSlot != null;
         if (flag3)
         {
@@ -164,7 +164,7 @@ internal partial class Module1
         {
             // For 1, the window is shown again only when the saved placement's showCmd is 2 or 6.
             // Otherwise the placement's own show state stands.
-            uint num = (uint)(*(int*)((ulong)((long)self) + (ulong)8L));
+            uint num = (uint)(*(int*)((byte*)self + 8));
             bool flag2 = num == 6u || num == 2u;
             if (flag2)
             {
@@ -195,7 +195,7 @@ internal partial class Module1
     internal static unsafe byte IN6_IS_ADDR_UNSPECIFIED(in6_addr* self)
     {
         // The address is unspecified only when all eight 16-bit words are zero.
-        bool flag = *(ushort*)self == 0 && *(ushort*)((ulong)((long)self) + (ulong)2L) == 0 && *(ushort*)((ulong)((long)self) + (ulong)4L) == 0 && *(ushort*)((ulong)((long)self) + (ulong)6L) == 0 && *(ushort*)((ulong)((long)self) + (ulong)8L) == 0 && *(ushort*)((ulong)((long)self) + (ulong)10L) == 0 && *(ushort*)((ulong)((long)self) + (ulong)12L) == 0 && *(ushort*)((ulong)((long)self) + (ulong)14L) == 0;
+        bool flag = *(ushort*)self == 0 && *(ushort*)((byte*)self + 2) == 0 && *(ushort*)((byte*)self + 4) == 0 && *(ushort*)((byte*)self + 6) == 0 && *(ushort*)((byte*)self + 8) == 0 && *(ushort*)((byte*)self + 10) == 0 && *(ushort*)((byte*)self + 12) == 0 && *(ushort*)((byte*)self + 14) == 0;
         byte result;
         if (flag)
         {
@@ -218,7 +218,7 @@ internal partial class Module1
         bool result;
         if (flag)
         {
-            result = (*(int*)((ulong)((long)self) + (ulong)4L) == 0);
+            result = (*(int*)((byte*)self + 4) == 0);
         }
         else
         {
@@ -226,7 +226,7 @@ internal partial class Module1
             if (flag2)
             {
                 int num2;
-                if (IN6_IS_ADDR_UNSPECIFIED((in6_addr*)((ulong)((long)self) + (ulong)4L)) == 0)
+                if (IN6_IS_ADDR_UNSPECIFIED((in6_addr*)((byte*)self + 4)) == 0)
                 {
                     num2 = 0;
                 }
@@ -251,24 +251,24 @@ internal partial class Module1
     internal static unsafe i3qos.QosDriver.QosFlowFilter* ConstructQosFlowFilter(i3qos.QosDriver.QosFlowFilter* self)
     {
         *(short*)self = 0;
-        *(short*)((ulong)((long)self) + (ulong)4L) = 0;
-        *(short*)((ulong)((long)self) + (ulong)24L) = 0;
-        *(short*)((ulong)((long)self) + (ulong)26L) = 0;
-        *(short*)((ulong)((long)self) + (ulong)28L) = 0;
-        *(short*)((ulong)((long)self) + (ulong)48L) = 0;
-        *(short*)((ulong)((long)self) + (ulong)50L) = 0;
+        *(short*)((byte*)self + 4) = 0;
+        *(short*)((byte*)self + 24) = 0;
+        *(short*)((byte*)self + 26) = 0;
+        *(short*)((byte*)self + 28) = 0;
+        *(short*)((byte*)self + 48) = 0;
+        *(short*)((byte*)self + 50) = 0;
         return self;
     }
 
     internal static unsafe i3qos.QosDriver* ConstructQosDriver(i3qos.QosDriver* self)
     {
         *(sbyte*)self = 0;
-        *(int*)((ulong)((long)self) + (ulong)4L) = 0;
-        *(long*)((ulong)((long)self) + (ulong)8L) = -1L;
-        *(sbyte*)((ulong)((long)self) + (ulong)16L) = 0;
-        *(sbyte*)((ulong)((long)self) + (ulong)17L) = 0;
-        *(sbyte*)((ulong)((long)self) + (ulong)18L) = 0;
-        *(int*)((ulong)((long)self) + (ulong)20L) = -1;
+        *(int*)((byte*)self + 4) = 0;
+        *(long*)((byte*)self + 8) = -1L;
+        *(sbyte*)((byte*)self + 16) = 0;
+        *(sbyte*)((byte*)self + 17) = 0;
+        *(sbyte*)((byte*)self + 18) = 0;
+        *(int*)((byte*)self + 20) = -1;
         return self;
     }
 
@@ -279,12 +279,12 @@ internal partial class Module1
         bool flag = *(byte*)self != 0;
         if (flag)
         {
-            uint num = (uint)(*(int*)((ulong)((long)self) + (ulong)20L));
+            uint num = (uint)(*(int*)((byte*)self + 20));
             bool flag2 = num != uint.MaxValue;
             if (flag2)
             {
                 CloseHandle(num);
-                *(int*)((ulong)((long)self) + (ulong)20L) = -1;
+                *(int*)((byte*)self + 20) = -1;
             }
             *(sbyte*)self = 0;
         }
@@ -322,7 +322,7 @@ internal partial class Module1
 
     internal static unsafe void PushBackMoved(std.oe* self, od* _Val)
     {
-        int last = *(int*)((ulong)((long)self) + (ulong)4L);
+        int last = *(int*)((byte*)self + 4);
         od* end = (od*)last;
         // This is true only when _Val points at an element of this same vector, from the first
         // element up to but not including end. That case copies by index so the value survives a
@@ -335,12 +335,12 @@ internal partial class Module1
             // leave _Val pointing into the released block. Elements are 4 bytes, so a byte offset
             // of 12 from the first element gives index 3.
             long index = ((long)_Val - (long)first) >> 2;
-            bool flag2 = last == *(int*)((ulong)((long)self) + (ulong)8L);
+            bool flag2 = last == *(int*)((byte*)self + 8);
             if (flag2)
             {
                 ReserveVector(self, 1u);
             }
-            od* dest = (od*)(*(int*)((ulong)((long)self) + (ulong)4L));
+            od* dest = (od*)(*(int*)((byte*)self + 4));
             // The source is rebuilt from the index against the current first pointer, which may
             // have changed during ReserveVector.
             od* source = (od*)(index * 4L + (long)(*(int*)self));
@@ -362,17 +362,17 @@ internal partial class Module1
                     delete((void*)placement, (void*)dest);
                 }
             }
-            *(int*)((ulong)((long)self) + (ulong)4L) = *(int*)((ulong)((long)self) + (ulong)4L) + 4;
+            *(int*)((byte*)self + 4) = *(int*)((byte*)self + 4) + 4;
         }
         else
         {
-            bool flag4 = last == *(int*)((ulong)((long)self) + (ulong)8L);
+            bool flag4 = last == *(int*)((byte*)self + 8);
             if (flag4)
             {
                 ReserveVector(self, 1u);
             }
             MoveConstructRefPtr((std.os*)self, *(int*)((byte*)self + 4), _Val);
-            *(int*)((ulong)((long)self) + (ulong)4L) = *(int*)((ulong)((long)self) + (ulong)4L) + 4;
+            *(int*)((byte*)self + 4) = *(int*)((byte*)self + 4) + 4;
         }
     }
 
@@ -383,7 +383,7 @@ internal partial class Module1
 
     internal static unsafe void PushBack(std.oe* self, od* _Val)
     {
-        int last = *(int*)((ulong)((long)self) + (ulong)4L);
+        int last = *(int*)((byte*)self + 4);
         od* end = (od*)last;
         // This is true only when _Val lies inside this vector's own elements. The other branch
         // hands _Val to ConstructRefPtr unchanged, after any growth.
@@ -394,13 +394,13 @@ internal partial class Module1
             // As in PushBackMoved, the index is taken before ReserveVector can move the storage, and it is computed as
             // the byte offset divided by 4.
             long index = ((long)_Val - (long)first) >> 2;
-            bool flag2 = last == *(int*)((ulong)((long)self) + (ulong)8L);
+            bool flag2 = last == *(int*)((byte*)self + 8);
             if (flag2)
             {
                 ReserveVector(self, 1u);
             }
             od* source = (od*)(index * 4L + (long)(*(int*)self));
-            od* dest = (od*)(*(int*)((ulong)((long)self) + (ulong)4L));
+            od* dest = (od*)(*(int*)((byte*)self + 4));
             od* placement = dest;
             bool constructed = false;
             try
@@ -419,17 +419,17 @@ internal partial class Module1
                     delete((void*)placement, (void*)dest);
                 }
             }
-            *(int*)((ulong)((long)self) + (ulong)4L) = *(int*)((ulong)((long)self) + (ulong)4L) + 4;
+            *(int*)((byte*)self + 4) = *(int*)((byte*)self + 4) + 4;
         }
         else
         {
-            bool flag4 = last == *(int*)((ulong)((long)self) + (ulong)8L);
+            bool flag4 = last == *(int*)((byte*)self + 8);
             if (flag4)
             {
                 ReserveVector(self, 1u);
             }
             ConstructRefPtr((std.os*)self, *(int*)((byte*)self + 4), _Val);
-            *(int*)((ulong)((long)self) + (ulong)4L) = *(int*)((ulong)((long)self) + (ulong)4L) + 4;
+            *(int*)((byte*)self + 4) = *(int*)((byte*)self + 4) + 4;
         }
     }
 
@@ -454,7 +454,7 @@ internal partial class Module1
         bool flag = first != 0u;
         if (flag)
         {
-            od* end = (od*)(*(int*)((ulong)((long)self) + (ulong)4L));
+            od* end = (od*)(*(int*)((byte*)self + 4));
             od* current = (od*)first;
             bool flag2 = current != end;
             if (flag2)
@@ -462,7 +462,7 @@ internal partial class Module1
                 do
                 {
                     ReleaseRefPtr(current);
-                    current = (od*)((ulong)((long)current) + (ulong)4L);
+                    current = (od*)((byte*)current + 4);
                 }
                 while (current != end);
             }
@@ -471,8 +471,8 @@ internal partial class Module1
             // example, first 0x1000 and capacity end 0x1020 give 8.
             Deallocate((void*)first, (uint)((int)((uint)(*(int*)((byte*)self + 8)) - first) >> 2), 4u);
             *(int*)self = 0;
-            *(int*)((ulong)((long)self) + (ulong)4L) = 0;
-            *(int*)((ulong)((long)self) + (ulong)8L) = 0;
+            *(int*)((byte*)self + 4) = 0;
+            *(int*)((byte*)self + 8) = 0;
         }
     }
 
@@ -487,7 +487,7 @@ internal partial class Module1
         // and end is copied into the new block.
         od* ptr = (od*)Allocate(_Count, 4u, true);
         UninitializedCopy((od*)(*(int*)self), (od*)(*(int*)((byte*)self + 4)), ptr, (std.op*)self);
-        int num = *(int*)((ulong)((long)self) + (ulong)4L);
+        int num = *(int*)((byte*)self + 4);
         int num2 = *(int*)self;
         // The element count is read before the old block is released. It sets the new end, for
         // example 3 elements in a new block at 0x2000 put end at 0x200C.
@@ -503,15 +503,15 @@ internal partial class Module1
                 do
                 {
                     ReleaseRefPtr(current);
-                    current = (od*)((ulong)((long)current) + (ulong)4L);
+                    current = (od*)((byte*)current + 4);
                 }
                 while (current != end);
             }
             num2 = *(int*)self;
             Deallocate((void*)num2, (uint)(*(int*)((byte*)self + 8) - num2 >> 2), 4u);
         }
-        *(int*)((ulong)((long)self) + (ulong)8L) = (int)((int)_Count * 4 + (long)ptr);
-        *(int*)((ulong)((long)self) + (ulong)4L) = (int)((int)num3 * 4 + (long)ptr);
+        *(int*)((byte*)self + 8) = (int)ptr + (int)_Count * 4;
+        *(int*)((byte*)self + 4) = (int)ptr + (int)num3 * 4;
         *(int*)self = (int)ptr;
     }
 
@@ -525,20 +525,20 @@ internal partial class Module1
         {
             *(int*)ptr = (int)ptr;
         }
-        std.oo* ptr2 = (std.oo*)((ulong)((long)ptr) + (ulong)4L);
+        std.oo* ptr2 = (std.oo*)((byte*)ptr + 4);
         bool flag2 = ptr2 != null;
         if (flag2)
         {
             *(int*)ptr2 = (int)ptr;
         }
-        std.oo* ptr3 = (std.oo*)((ulong)((long)ptr) + (ulong)8L);
+        std.oo* ptr3 = (std.oo*)((byte*)ptr + 8);
         bool flag3 = ptr3 != null;
         if (flag3)
         {
             *(int*)ptr3 = (int)ptr;
         }
-        *(sbyte*)((ulong)((long)ptr) + (ulong)12L) = 1;
-        *(sbyte*)((ulong)((long)ptr) + (ulong)13L) = 1;
+        *(sbyte*)((byte*)ptr + 12) = 1;
+        *(sbyte*)((byte*)ptr + 13) = 1;
         return ptr;
     }
 
@@ -546,13 +546,13 @@ internal partial class Module1
     {
         od* ptr = _Dest;
         od* ptr2 = _First;
-		while (ptr2 != _Last)
-		{
-			ConstructRefPtr((std.os*)_Al, ptr, ptr2);
-			ptr = (od*)((ulong)((long)ptr) + (ulong)4L);
-			ptr2 = (od*)((ulong)((long)ptr2) + (ulong)4L);
-		}
-		return ptr;
+        while (ptr2 != _Last)
+        {
+            ConstructRefPtr((std.os*)_Al, ptr, ptr2);
+            ptr = (od*)((byte*)ptr + 4);
+            ptr2 = (od*)((byte*)ptr2 + 4);
+        }
+        return ptr;
     }
 
     internal static unsafe std.oo* AllocateMapNode(std.oq* self)
@@ -565,13 +565,13 @@ internal partial class Module1
         {
             *(int*)ptr = *(int*)self;
         }
-        std.oo* ptr2 = (std.oo*)((ulong)((long)ptr) + (ulong)4L);
+        std.oo* ptr2 = (std.oo*)((byte*)ptr + 4);
         bool flag2 = ptr2 != null;
         if (flag2)
         {
             *(int*)ptr2 = *(int*)self;
         }
-        std.oo* ptr3 = (std.oo*)((ulong)((long)ptr) + (ulong)8L);
+        std.oo* ptr3 = (std.oo*)((byte*)ptr + 8);
         bool flag3 = ptr3 != null;
         if (flag3)
         {
@@ -601,7 +601,7 @@ internal partial class Module1
     internal static unsafe int LockWindowCreate(WTL.CWindowCreateCriticalSectionLock* self)
     {
         EnterCriticalSection(*(int*)self);
-        *(sbyte*)((ulong)((long)self) + (ulong)4L) = 1;
+        *(sbyte*)((byte*)self + 4) = 1;
         return 0;
     }
 
@@ -679,7 +679,7 @@ internal partial class Module1
 
     internal static unsafe void UnlockWindowCreate(WTL.CWindowCreateCriticalSectionLock* self)
     {
-        WTL.CWindowCreateCriticalSectionLock* ptr = (WTL.CWindowCreateCriticalSectionLock*)((ulong)((long)self) + (ulong)4L);
+        WTL.CWindowCreateCriticalSectionLock* ptr = (WTL.CWindowCreateCriticalSectionLock*)((byte*)self + 4);
         // The lock is left only if LockWindowCreate entered it, and the byte is cleared, so a second release
         // does nothing.
         bool flag = *(byte*)ptr != 0;
@@ -701,21 +701,21 @@ internal partial class Module1
             FreeLibrary(num);
             *(int*)self = 0;
         }
-        *(int*)((ulong)((long)self) + (ulong)4L) = 0;
-        *(int*)((ulong)((long)self) + (ulong)8L) = 0;
-        *(int*)((ulong)((long)self) + (ulong)12L) = 0;
-        *(int*)((ulong)((long)self) + (ulong)16L) = 0;
-        *(int*)((ulong)((long)self) + (ulong)20L) = 0;
+        *(int*)((byte*)self + 4) = 0;
+        *(int*)((byte*)self + 8) = 0;
+        *(int*)((byte*)self + 12) = 0;
+        *(int*)((byte*)self + 16) = 0;
+        *(int*)((byte*)self + 20) = 0;
     }
 
     internal static unsafe WifiDetector* ConstructWifiDetector(WifiDetector* self)
     {
         *(int*)self = 0;
-        *(int*)((ulong)((long)self) + (ulong)4L) = 0;
-        *(int*)((ulong)((long)self) + (ulong)8L) = 0;
-        *(int*)((ulong)((long)self) + (ulong)12L) = 0;
-        *(int*)((ulong)((long)self) + (ulong)16L) = 0;
-        *(int*)((ulong)((long)self) + (ulong)20L) = 0;
+        *(int*)((byte*)self + 4) = 0;
+        *(int*)((byte*)self + 8) = 0;
+        *(int*)((byte*)self + 12) = 0;
+        *(int*)((byte*)self + 16) = 0;
+        *(int*)((byte*)self + 20) = 0;
         LoadWlanApi(self);
         return self;
     }
@@ -752,7 +752,7 @@ internal partial class Module1
 
     internal static unsafe void ShowWaitingForConnection(PCDirectoryApp* self, [MarshalAs(UnmanagedType.U1)] bool show)
     {
-        ps* waitingWindow = (ps*)((ulong)((long)self) + (ulong)20L);
+        ps* waitingWindow = (ps*)((byte*)self + 20);
         bool flag = show;
         if (flag)
         {
@@ -839,7 +839,7 @@ internal partial class Module1
     {
         // The CString's first field is its null-terminated UTF-16 buffer, which is passed as the
         // new title.
-        SetWindowTextW(*(int*)((ulong)((long)self) + (ulong)128L), *(int*)title);
+        SetWindowTextW(*(int*)((byte*)self + 128), *(int*)title);
     }
 
     internal static unsafe void cxl(PCDirectoryApp* self)
@@ -849,7 +849,7 @@ internal partial class Module1
 
     internal static unsafe void cxm(PCDirectoryApp* self, [MarshalAs(UnmanagedType.U1)] bool mode)
     {
-        *(bool*)((ulong)((long)self) + (ulong)112L) = mode;
+        *(bool*)((byte*)self + 112) = mode;
     }
 
     internal static unsafe void cxn(PCDirectoryApp* self)
@@ -861,7 +861,7 @@ internal partial class Module1
     {
         // SendMessageW returns only after the window has handled the command, which is passed as
         // the wParam.
-        SendMessageW(*(int*)((ulong)((long)self) + (ulong)128L), 273u, (uint)command, 0);
+        SendMessageW(*(int*)((byte*)self + 128), 273u, (uint)command, 0);
     }
 
     internal static unsafe void LoadURI(PCDirectoryApp* self, WTL.CString* uri)
@@ -871,20 +871,20 @@ internal partial class Module1
 
     internal static unsafe void ShowIncomingCall(PCDirectoryApp* self, WTL.CString* from, WTL.CString* icon)
     {
-        pr* chatPopup = (pr*)((ulong)((long)self) + (ulong)24L);
+        pr* chatPopup = (pr*)((byte*)self + 24);
         bool flag = !object.ReferenceEquals((object)GetNewChatMessagePopup(chatPopup), (object)null);
         if (flag)
         {
             AccessNewChatMessagePopup(chatPopup).Destroy();
             SetNewChatMessagePopup(chatPopup, (IxraVan.NewChatMessagePopup)null);
         }
-        pq* callPopup = (pq*)((ulong)((long)self) + (ulong)28L);
+        pq* callPopup = (pq*)((byte*)self + 28);
         // A call popup is created only when none exists and notifications are on. This path plays
         // no sound, unlike ShowIncomingVideoCall.
         bool flag2 = object.ReferenceEquals((object)GetIncomingCallPopup(callPopup), (object)null) && GetPreferences((ex*)((byte*)self + 40)).ShowNotifications;
         if (flag2)
         {
-            *(sbyte*)((ulong)((long)self) + (ulong)113L) = 1;
+            *(sbyte*)((byte*)self + 113) = 1;
             SetIncomingCallPopup(callPopup, new IxraVan.IncomingCallPopup());
             IxraVan.ChatNotifyViewModel chatNotifyViewModel = new IxraVan.ChatNotifyViewModel();
             char* ptr = (char*)(*(int*)from);
@@ -897,10 +897,10 @@ internal partial class Module1
             // With ShowActivated false, the WPF popup opens without taking focus.
             AccessIncomingCallPopup(callPopup).ShowActivated = false;
             AccessIncomingCallPopup(callPopup).DataContext = chatNotifyViewModel;
-            msclr.delegate_map.@internal.ma* delegateMap = (msclr.delegate_map.@internal.ma*)((ulong)((long)self) + (ulong)4L);
+            msclr.delegate_map.@internal.ma* delegateMap = (msclr.delegate_map.@internal.ma*)((byte*)self + 4);
             // The owner handed to the delegate map is the object 16 bytes before self. The
             // handlers are bound to that owner.
-            PCDirectoryApp* owner = (PCDirectoryApp*)((ulong)((long)self) - (ulong)16L);
+            PCDirectoryApp* owner = (PCDirectoryApp*)((byte*)self - 16);
             IxraVan.IncomingCallPopup incomingCallPopup2 = AccessIncomingCallPopup(callPopup);
             incomingCallPopup2.OnIncomingCallWindowClicked = (IxraVan.IncomingCallPopup.IncomingCallWindowClicked)Delegate.Combine(incomingCallPopup2.OnIncomingCallWindowClicked, new IxraVan.IncomingCallPopup.IncomingCallWindowClicked(GetOrCreateDelegateProxy(delegateMap, owner).onIncomingCallClicked));
             IxraVan.IncomingCallPopup incomingCallPopup3 = AccessIncomingCallPopup(callPopup);
@@ -915,7 +915,7 @@ internal partial class Module1
         bool flag = callsLeft == 0;
         if (flag)
         {
-            pq* callPopup = (pq*)((ulong)((long)self) + (ulong)28L);
+            pq* callPopup = (pq*)((byte*)self + 28);
             bool flag2 = !object.ReferenceEquals((object)GetIncomingCallPopup(callPopup), (object)null);
             if (flag2)
             {
@@ -924,32 +924,32 @@ internal partial class Module1
             }
             GetPreferences((ex*)((byte*)self + 40)).stopIncomingCallNotificationSound();
         }
-        *(sbyte*)((ulong)((long)self) + (ulong)113L) = 0;
+        *(sbyte*)((byte*)self + 113) = 0;
     }
 
     internal static unsafe void ShowIncomingVideoCall(PCDirectoryApp* self, WTL.CString* from, WTL.CString* icon)
     {
         // Any chat popup is destroyed first, so a chat popup and a call popup are not shown
         // together.
-        pr* chatPopup = (pr*)((ulong)((long)self) + (ulong)24L);
+        pr* chatPopup = (pr*)((byte*)self + 24);
         bool flag = !object.ReferenceEquals((object)GetNewChatMessagePopup(chatPopup), (object)null);
         if (flag)
         {
             AccessNewChatMessagePopup(chatPopup).Destroy();
             SetNewChatMessagePopup(chatPopup, (IxraVan.NewChatMessagePopup)null);
         }
-        pq* callPopup = (pq*)((ulong)((long)self) + (ulong)28L);
+        pq* callPopup = (pq*)((byte*)self + 28);
         bool flag2 = object.ReferenceEquals((object)GetIncomingCallPopup(callPopup), (object)null);
         if (flag2)
         {
-            ex* settings = (ex*)((ulong)((long)self) + (ulong)40L);
+            ex* settings = (ex*)((byte*)self + 40);
             // The sound plays whenever no call popup exists, even when ShowNotifications is off
             // and no popup follows.
             GetPreferences(settings).playIncomingCallNotificationSound();
             bool showNotifications = GetPreferences(settings).ShowNotifications;
             if (showNotifications)
             {
-                *(sbyte*)((ulong)((long)self) + (ulong)113L) = 1;
+                *(sbyte*)((byte*)self + 113) = 1;
                 SetIncomingCallPopup(callPopup, new IxraVan.IncomingCallPopup());
                 IxraVan.ChatNotifyViewModel chatNotifyViewModel = new IxraVan.ChatNotifyViewModel();
                 char* ptr = (char*)(*(int*)from);
@@ -961,8 +961,8 @@ internal partial class Module1
                 chatNotifyViewModel.IsVideoCall = true;
                 AccessIncomingCallPopup(callPopup).ShowActivated = false;
                 AccessIncomingCallPopup(callPopup).DataContext = chatNotifyViewModel;
-                msclr.delegate_map.@internal.ma* delegateMap = (msclr.delegate_map.@internal.ma*)((ulong)((long)self) + (ulong)4L);
-                PCDirectoryApp* owner = (PCDirectoryApp*)((ulong)((long)self) - (ulong)16L);
+                msclr.delegate_map.@internal.ma* delegateMap = (msclr.delegate_map.@internal.ma*)((byte*)self + 4);
+                PCDirectoryApp* owner = (PCDirectoryApp*)((byte*)self - 16);
                 IxraVan.IncomingCallPopup incomingCallPopup2 = AccessIncomingCallPopup(callPopup);
                 incomingCallPopup2.OnIncomingCallWindowClicked = (IxraVan.IncomingCallPopup.IncomingCallWindowClicked)Delegate.Combine(incomingCallPopup2.OnIncomingCallWindowClicked, new IxraVan.IncomingCallPopup.IncomingCallWindowClicked(GetOrCreateDelegateProxy(delegateMap, owner).onIncomingCallClicked));
                 IxraVan.IncomingCallPopup incomingCallPopup3 = AccessIncomingCallPopup(callPopup);
@@ -976,10 +976,10 @@ internal partial class Module1
     {
         // While byte 113 is set by a call popup, chat notifications are dropped entirely: no
         // sound, no popup and no taskbar flash.
-        bool flag = *(byte*)((ulong)((long)self) + (ulong)113L) == 0;
+        bool flag = *(byte*)((byte*)self + 113) == 0;
         if (flag)
         {
-            pr* chatPopup = (pr*)((ulong)((long)self) + (ulong)24L);
+            pr* chatPopup = (pr*)((byte*)self + 24);
             bool flag2 = !object.ReferenceEquals((object)GetNewChatMessagePopup(chatPopup), (object)null);
             if (flag2)
             {
@@ -990,7 +990,7 @@ internal partial class Module1
             uint tickCount = GetTickCount();
             // The sound is limited to once per 2000 ms of tick count. With the last sound at
             // 10000, a message at 11500 is silent and one at 12001 plays.
-            bool flag3 = tickCount > (uint)(*(int*)((ulong)((long)self) + (ulong)264L) + 2000);
+            bool flag3 = tickCount > (uint)(*(int*)((byte*)self + 264) + 2000);
             if (flag3)
             {
                 bool flag4 = !mute;
@@ -998,7 +998,7 @@ internal partial class Module1
                 {
                     GetPreferences((ex*)((byte*)self + 40)).playNotificationSound();
                 }
-                *(int*)((ulong)((long)self) + (ulong)264L) = (int)tickCount;
+                *(int*)((byte*)self + 264) = (int)tickCount;
             }
             bool showNotifications = GetPreferences((ex*)((byte*)self + 40)).ShowNotifications;
             if (showNotifications)
@@ -1016,8 +1016,8 @@ internal partial class Module1
                 chatNotifyViewModel.AssetURL = GetRootString((pu*)((byte*)self + 16));
                 AccessNewChatMessagePopup(chatPopup).ShowActivated = false;
                 AccessNewChatMessagePopup(chatPopup).DataContext = chatNotifyViewModel;
-                msclr.delegate_map.@internal.ma* delegateMap = (msclr.delegate_map.@internal.ma*)((ulong)((long)self) + (ulong)4L);
-                PCDirectoryApp* owner = (PCDirectoryApp*)((ulong)((long)self) - (ulong)16L);
+                msclr.delegate_map.@internal.ma* delegateMap = (msclr.delegate_map.@internal.ma*)((byte*)self + 4);
+                PCDirectoryApp* owner = (PCDirectoryApp*)((byte*)self - 16);
                 IxraVan.NewChatMessagePopup newChatMessagePopup2 = AccessNewChatMessagePopup(chatPopup);
                 newChatMessagePopup2.OnNotificationWindowClicked = (IxraVan.NewChatMessagePopup.NotificationWindowClicked)Delegate.Combine(newChatMessagePopup2.OnNotificationWindowClicked, new IxraVan.NewChatMessagePopup.NotificationWindowClicked(GetOrCreateDelegateProxy(delegateMap, owner).onNotificationClicked));
                 IxraVan.NewChatMessagePopup newChatMessagePopup3 = AccessNewChatMessagePopup(chatPopup);
@@ -1035,17 +1035,17 @@ internal partial class Module1
 
     internal static unsafe void Register(PCDirectoryApp* self, WTL.CString* assetURL, [MarshalAs(UnmanagedType.U1)] bool supportsUnifiedPreferences)
     {
-        *(sbyte*)((ulong)((long)self) + (ulong)12L) = 1;
+        *(sbyte*)((byte*)self + 12) = 1;
         char* ptr = (char*)(*(int*)assetURL);
         // The asset URL stored here is the one every later popup copies into its view model.
         SetRootString((pu*)((byte*)self + 16), new string(ptr));
-        *(bool*)((ulong)((long)self) + (ulong)114L) = supportsUnifiedPreferences;
+        *(bool*)((byte*)self + 114) = supportsUnifiedPreferences;
         SetRegistered((CMainFrame*)((byte*)self + 124), true);
     }
 
     internal static unsafe void Unregister(PCDirectoryApp* self)
     {
         SetRegistered((CMainFrame*)((byte*)self + 124), false);
-        *(sbyte*)((ulong)((long)self) + (ulong)12L) = 0;
+        *(sbyte*)((byte*)self + 12) = 0;
     }
 }
