@@ -914,8 +914,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Both the pointer and the count at offset 4 are zeroed before CreateTreeHeadNode runs, so CreateTreeHeadNode is passed a
-    /// container with a null pointer and a zero count. Its result then overwrites the pointer slot.
+    /// Both the pointer and the count at offset 4 are zeroed before CreateTreeHeadNode runs, so it
+    /// is passed a container with a null pointer and a zero count. Its result then overwrites the
+    /// pointer slot.
     /// </summary>
     internal static unsafe std.py* InitializeContainer(std.py* container, std.pz* _Parg)
     {

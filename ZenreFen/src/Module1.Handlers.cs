@@ -40,8 +40,9 @@ internal partial class Module1
     {
         IntPtr value = (IntPtr)(*(int*)self);
         GCHandle handle = (GCHandle)value;
-        // The handle is freed once and the slot zeroed. After this, AccessDelegateProxy, GetDelegateProxy and SetDelegateProxy must not be
-        // called on the slot until InitDelegateProxyRoot runs again.
+        // The handle is freed once and the slot zeroed. After this, AccessDelegateProxy,
+        // GetDelegateProxy and SetDelegateProxy must not be called on the slot until
+        // InitDelegateProxyRoot runs again.
         handle.Free();
         *(int*)self = 0;
     }
@@ -50,8 +51,8 @@ internal partial class Module1
     [SecuritySafeCritical]
     internal static unsafe mm* InitDelegateProxyRoot(mm* self)
     {
-        // The handle starts with a null target. SetDelegateProxy sets the target later, and AccessDelegateProxy or GetDelegateProxy read it
-        // back.
+        // The handle starts with a null target. SetDelegateProxy sets the target later, and
+        // AccessDelegateProxy or GetDelegateProxy read it back.
         IntPtr value = (IntPtr)GCHandle.Alloc(null);
         *(int*)self = (int)value.ToPointer();
         return self;
@@ -391,8 +392,8 @@ internal partial class Module1
         if (flag)
         {
             od* first = (od*)(*(int*)self);
-            // As in PushBackMoved, the index is taken before ReserveVector can move the storage, and it is computed as
-            // the byte offset divided by 4.
+            // As in PushBackMoved, the index is taken before ReserveVector can move the storage,
+            // and it is computed as the byte offset divided by 4.
             long index = ((long)_Val - (long)first) >> 2;
             bool flag2 = last == *(int*)((byte*)self + 8);
             if (flag2)
@@ -734,8 +735,8 @@ internal partial class Module1
 
     internal static List<IxraVan.ShareableWindow> ListShareableWindows()
     {
-        // The list from ListShareableScreens is extended in place with the ListShareableTopLevelWindows results and returned, so its entries
-        // come first.
+        // The list from ListShareableScreens is extended in place with the
+        // ListShareableTopLevelWindows results and returned, so its entries come first.
         List<IxraVan.ShareableWindow> windows = ListShareableScreens();
         List<IxraVan.ShareableWindow> collection = ListShareableTopLevelWindows();
         windows.AddRange(collection);

@@ -276,8 +276,8 @@ internal unsafe partial class Module1
     {
         uint data = (uint)(*(int*)str);
         // The data pointer sits 12 bytes past its header, and the reference count is at the start
-        // of that header. A header at EmptyStringHeader is never counted down. Any other header is freed through
-        // FreeStringBlock once its count drops to zero or below.
+        // of that header. A header at EmptyStringHeader is never counted down. Any other header is
+        // freed through FreeStringBlock once its count drops to zero or below.
         if (!((int)(data - 12u) == (nint)EmptyStringHeader) && InterlockedDecrement(data - 12u) <= 0)
         {
             FreeStringBlock(*(int*)str - 12);

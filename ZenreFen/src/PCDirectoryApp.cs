@@ -128,7 +128,7 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The root is cleared before EndIncomingCall, so EndIncomingCall only ends the ring of the popup that closed.
+    /// The root is cleared before EndIncomingCall, so it only ends the ring of the popup that closed.
     /// </summary>
     internal static unsafe void OnIncomingCallClosed(PCDirectoryApp* app, object sender, EventArgs e)
     {
