@@ -11,12 +11,12 @@ internal partial class Module1
     /// The result is marshalled as a single byte for the native caller.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool GetStateFlag(PCDirectoryApp* app)
+    internal static unsafe bool IsRegistered(PCDirectoryApp* app)
     {
         // One byte is read at offset 12 from app, and any nonzero value counts as true. All of
         // these offsets are byte offsets into the native PCDirectoryApp layout and must match it
         // exactly.
-        return *((byte*)((byte*)app + 12)) != 0;
+        return *((byte*)app + 12) != 0;
     }
 
     /// <summary>
@@ -33,11 +33,11 @@ internal partial class Module1
             // The DataContext is set only on a new instance, so an open window keeps the context
             // it was given when it was created.
             SetAdvancedPreferencesWindow(windowRoot, new AdvancedPreferencesWindow());
-            ((System.Windows.FrameworkElement)AccessAdvancedPreferencesWindow(windowRoot)).DataContext = GetPreferences((ex*)((byte*)app + 40));
+            AccessAdvancedPreferencesWindow(windowRoot).DataContext = GetPreferences((ex*)((byte*)app + 40));
         }
 
-        ((System.Windows.Window)AccessAdvancedPreferencesWindow(windowRoot)).Show();
-        ((System.Windows.Window)AccessAdvancedPreferencesWindow(windowRoot)).Activate();
+        AccessAdvancedPreferencesWindow(windowRoot).Show();
+        AccessAdvancedPreferencesWindow(windowRoot).Activate();
     }
 
     /// <summary>

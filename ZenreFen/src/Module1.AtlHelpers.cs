@@ -15,13 +15,13 @@ internal partial class Module1
         {
             case 0:
             // A truncation code is treated as success, like 0.
-            case 80: // STRUNCATE
+            case ErrnoTruncate:
                 return;
-            case 12: // ENOMEM
+            case ErrnoNoMemory:
                 AtlThrow(HResultOutOfMemory);
                 break;
-            case 22: // EINVAL
-            case 34: // ERANGE
+            case ErrnoInvalid:
+            case ErrnoRange:
                 AtlThrow(HResultInvalidArgument);
                 break;
             default:

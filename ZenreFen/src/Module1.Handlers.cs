@@ -977,7 +977,7 @@ internal partial class Module1
     {
         // While byte 113 is set by a call popup, chat notifications are dropped entirely: no
         // sound, no popup and no taskbar flash.
-        bool flag = *(byte*)((byte*)self + 113) == 0;
+        bool flag = *((byte*)self + 113) == 0;
         if (flag)
         {
             pr* chatPopup = (pr*)((byte*)self + 24);
